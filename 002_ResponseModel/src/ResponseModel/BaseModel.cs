@@ -1,0 +1,7 @@
+namespace PeldeVel.ResponseModel
+{
+    public abstract class BaseModel
+    {
+        public abstract string ToJson();
+    }
+}

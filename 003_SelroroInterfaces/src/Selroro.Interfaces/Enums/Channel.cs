@@ -1,0 +1,13 @@
+using System;
+
+namespace Selroro.Interfaces
+{
+    [Serializable]
+    [Flags]
+
+    public enum Channel
+    { 
+        prod = 0,
+        dev = 1
+    }
+}

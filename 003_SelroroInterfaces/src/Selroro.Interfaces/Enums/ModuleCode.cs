@@ -1,0 +1,11 @@
+using System;
+
+namespace Selroro.Interfaces
+{
+    [Serializable]
+    [Flags]
+    public enum ModuleCode
+    {
+        ScreenSaver = 1
+    }
+}

@@ -1,0 +1,14 @@
+namespace Selroro.Interfaces
+{
+    public static class ErrorHelper
+    {
+        public static ErrorModel Select(ErrorCode code)
+        {
+            return new ErrorModel
+            {
+                code = code,
+                msg = code.ToString()
+            };
+        }
+    }
+}

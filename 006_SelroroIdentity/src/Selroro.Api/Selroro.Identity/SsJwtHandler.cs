@@ -1,0 +1,124 @@
+using System;
+using System.IdentityModel.Tokens.Jwt;
+using System.Security.Claims;
+using System.Security.Cryptography;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.Options;
+using Microsoft.IdentityModel.Tokens;
+using Selroro.Identity.Models;
+
+namespace Selroro.Identity
+{
+    public class SsJwtHandler
+    {
+        private readonly JwtIssuerOptions _jwtOptions;
+        private readonly IMemoryCache _cache;
+        public SsJwtHandler(IMemoryCache cache, IOptions<JwtIssuerOptions> setting)
+        {
+
+            _cache = cache;
+            _jwtOptions = setting.Value;
+        }
+
+        public JwtToken CreateToken(ClaimsIdentity claims)
+        {
+	        byte[] key = _jwtOptions.RsaPrivateKey.ToByteArray();
+	        using (RSA rsa = RSA.Create())
+	        {
+		        rsa.ImportRSAPrivateKey(key, out _);
+		        var signingCredentials = new SigningCredentials(new RsaSecurityKey(rsa), SecurityAlgorithms.RsaSha256)
+		                                 {
+			                                 CryptoProviderFactory = new CryptoProviderFactory { CacheSignatureProviders = false }
+		                                 };
+		        claims.AddClaims(new[]
+		                         {
+			                         new Claim("jti", Guid.NewGuid().ToString()),
+			                         new Claim("iat", ToUnixEpochDate(_jwtOptions.IssuedAt).ToString(), ClaimValueTypes.Integer64)
+		                         });
+
+		        var jwt = new JwtSecurityTokenHandler();
+		        var token = jwt.CreateToken(new SecurityTokenDescriptor
+		                                    {
+			                                    Subject = claims,
+			                                    Issuer = _jwtOptions.Issuer,
+			                                    NotBefore = _jwtOptions.NotBefore,
+			                                    Expires = _jwtOptions.Expiration,
+			                                    SigningCredentials = signingCredentials
+		                                    });
+		        
+		        return new JwtToken
+		               {
+			               JwtId = token.Id,
+			               AccessToken = jwt.WriteToken(token)
+		               };
+	        }
+
+
+
+
+        }
+
+        private bool TryGetToken(string token, out ClaimsPrincipal claimsPrincipal)
+        {
+	        if (!_cache.TryGetValue<ClaimsPrincipal>(token,
+		        out var cachedPricipal))
+	        {
+		        claimsPrincipal = null;
+		        return false;
+	        }
+
+	        claimsPrincipal = cachedPricipal;
+	        return true;
+        }
+
+        private void SetToken(string token, ClaimsPrincipal claims, long unixTimeSeconds)
+        {
+            _cache.Set(token, claims, DateTimeOffset.FromUnixTimeSeconds(unixTimeSeconds));
+        }
+
+
+        public bool ValidateToken(string token, out ClaimsPrincipal claims)
+         {
+             if (TryGetToken(token, out var tmpClaims))
+             {
+                 claims = tmpClaims;
+                 return true;
+             }
+
+	         byte[] key = _jwtOptions.RsaPublicKey.ToByteArray();
+	         using (RSA rsa = RSA.Create())
+	         {
+		         rsa.ImportSubjectPublicKeyInfo(key, out _);
+
+		         var validationParameters = new TokenValidationParameters
+		                                    {
+			                                    ValidateIssuer = true,
+			                                    ValidateLifetime = true,
+			                                    ValidateAudience = false,
+			                                    ValidateIssuerSigningKey = true,
+			                                    ValidIssuer = _jwtOptions.Issuer,
+			                                    IssuerSigningKey = new RsaSecurityKey(rsa)
+		                                    };
+		         try
+		         {
+			         var jwt = new JwtSecurityTokenHandler();
+			         claims = jwt.ValidateToken(token, validationParameters, out var jwtSecurityToken);
+			         var unixs = long.Parse(claims.FindFirst("exp").Value);
+			         SetToken(token, claims, unixs);
+		         }
+		         catch (Exception)
+		         {
+			         claims = null;
+			         return false;
+		         }
+
+		         return true;
+	         }
+         }
+
+	    private static long ToUnixEpochDate(DateTime date)
+		    => (long)Math.Round((date.ToUniversalTime() -
+		                         new DateTimeOffset(1970, 1, 1, 0, 0, 0, TimeSpan.Zero))
+		                                                                               .TotalSeconds);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Selroro.Identity.Interfaces
+{
+    public interface ILicense
+    {
+        int LicenseId { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using Selroro.Payment.Models;
+
+namespace Selroro.Payment.Interfaces
+{
+    public class IPaymentCollections
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Selroro.Payment.Interfaces
+{
+    public interface IPaymentSource
+    {
+        void GetSources();
+        void CreateSource();
+        void UpdateSource();
+        void DeleteSOurce();
+    }
+}

@@ -1,0 +1,10 @@
+using Selroro.Server.Domain.Enum.Response;
+using Newtonsoft.Json;
+
+namespace Selroro.Server.Domain.Abstract
+{
+    public class ResponseBaseModel
+    {
+        public ResponseStatus status { get; set; }
+    }
+}

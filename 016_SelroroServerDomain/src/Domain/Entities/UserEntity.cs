@@ -1,0 +1,22 @@
+using System;
+using Selroro.Server.Domain.Abstract;
+using Selroro.Server.Domain.Enum.Role;
+using ServiceStack.DataAnnotations;
+using ServiceStack.Model;
+
+namespace Selroro.Server.Domain.Entities
+{
+    [Serializable]
+    [Alias("user")]
+    public class UserEntity: EntityBase
+    {
+        [PrimaryKey]
+        [AutoIncrement]
+        public int id { get; set; }
+        public string user_id { get; set; }
+        public string name { get; set; }
+        public string email { get; set; }
+        public string password { get; set; }
+        public int role { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using Selroro.Server.Domain.Abstract;
+using ServiceStack.DataAnnotations;
+using System;
+using ServiceStack.Model;
+
+namespace Selroro.Server.Domain.Entities
+{
+    [Alias("voucher")]
+    public class VoucherEntity: EntityBase
+    {
+        [PrimaryKey]
+        [AutoIncrement]
+        [Alias("voucher_id")]
+        public int id { get; set; }
+        public decimal discount_amount { get; set; }
+        public DateTime datetime_create { get; set; }
+    }
+}

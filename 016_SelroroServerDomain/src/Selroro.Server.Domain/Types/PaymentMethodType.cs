@@ -1,0 +1,7 @@
+namespace Selroro.Server.Domain.Types
+{
+    public class PaymentMethodType
+    {
+        public string STRIPE = "STRIPE";
+    }
+}

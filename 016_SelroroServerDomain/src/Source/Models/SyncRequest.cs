@@ -1,0 +1,7 @@
+namespace Selroro.Server.Domain.Models
+{
+    public class SyncRequest
+    {
+        public string ids { get; set; }
+    }
+}

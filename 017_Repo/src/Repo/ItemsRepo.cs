@@ -1,0 +1,11 @@
+using Migrator.Entity;
+
+namespace Migrator.Repo
+{
+    public class ItemsRepo : AbstractRepository<ItemsEntity>
+    {
+        public ItemsRepo()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Migrator.Entity;
+
+namespace Migrator.Repo
+{
+    public class PrintersRepo : AbstractRepository<PrintersEntity>
+    {
+        public PrintersRepo()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace RemoteStudioComm
+{
+    public enum UploadState
+    {
+        Stopped,
+        Started,
+        NotReadyOrConfigured,
+    }
+}

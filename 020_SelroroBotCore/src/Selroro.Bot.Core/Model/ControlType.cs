@@ -1,0 +1,10 @@
+namespace Selroro.Bot.Core.Model
+{
+    using System;
+
+    [Flags]
+    public enum ControlType
+    {
+	    Update = 1
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using Selroro.Enum;
+using Limilabs.FTP.Client;
+
+namespace Selroro.Repo
+{
+    public class RepoItem
+    {
+        public Version version { get; set; }
+        public Channel channel { get; set; }
+        public RemoteSearchItem item { get; set; }
+    }
+
+}

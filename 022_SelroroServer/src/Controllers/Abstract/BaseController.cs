@@ -1,0 +1,9 @@
+using Microsoft.AspNetCore.Cors;
+using Microsoft.AspNetCore.Mvc;
+
+namespace Selroro.Server.Controllers.Abstract;
+
+[ApiController, EnableCors("Policy")]
+public class BaseController : ControllerBase
+{
+}

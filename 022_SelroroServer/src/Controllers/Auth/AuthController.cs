@@ -1,0 +1,52 @@
+using Microsoft.AspNetCore.Mvc;
+using Selroro.Interfaces;
+using Selroro.License.Client.Request;
+using Selroro.License.Client.Service;
+using Selroro.Server.Controllers.Abstract;
+using Selroro.Server.Persistence.Implementation;
+using Selroro.Server.Service.Implementation.Customer;
+
+namespace Selroro.Server.Controllers;
+
+[ApiExplorerSettings(IgnoreApi = true)]
+
+public class AuthController (LicenseAuthService licenseAuthService, CustomerRepo customerRepo): AuthBaseController
+{
+    private readonly LicenseAuthService _licenseAuthService = licenseAuthService;
+    private readonly CustomerRepo _customerRepo = customerRepo;
+    [Route("api/auth")]
+    [HttpPost]
+    public AuthRequest Process(AuthRequest req)
+    {
+        if(req.request == AUTH_REQUEST_TYPE.Register)
+        {
+            var phoneExists = _customerRepo.Exist(x => !x.is_delete
+                                                     && req.phone_country_code == x.phone_country_code
+                                                     &&  req.phone_no == x.phone_no);
+            
+            if(!phoneExists)
+            {
+                req.error = ErrorCode.PHONE_NOT_FOUND.Select();
+                return req;
+            }    
+        }
+        
+         if(req.request == AUTH_REQUEST_TYPE.Invite)
+        {
+            var phoneExists = _customerRepo.Exist(x => !x.is_delete
+                                                     && req.phone_country_code == x.phone_country_code
+                                                     &&  req.phone_no == x.phone_no);
+            
+            if(phoneExists)
+            {
+                req.error = ErrorCode.PHONE_ALREADY_HAVE.Select();
+                return req;
+            }    
+        }
+
+        return _licenseAuthService.Process(req);
+
+    }
+
+
+}

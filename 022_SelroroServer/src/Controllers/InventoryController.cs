@@ -1,0 +1,12 @@
+using Selroro.Server.Controllers.Abstract;
+using Microsoft.AspNetCore.Mvc;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Service.Implementation.Inventory;
+
+namespace Selroro.Server.Controllers
+{
+    [ApiExplorerSettings(IgnoreApi = true)]
+    public class InventoryController : AuthBaseController
+    {
+    }
+}

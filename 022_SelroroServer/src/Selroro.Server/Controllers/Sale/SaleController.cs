@@ -1,0 +1,20 @@
+using System.Web.Http;
+using Selroro.Server.Controller.Abstract;
+using Selroro.Server.Service.Enum.Request.Abstract;
+using Selroro.Server.Service.Implementation.Sale;
+using Selroro.Server.Service.Model.Sale;
+
+namespace Selroro.Server.Controller
+{
+    [RoutePrefix("api/Sale")]
+    public class SaleController : AuthBaseController
+    {
+        [HttpPost]
+        [Route("")]
+        public MasterDataModel Read(RequestBase req)
+        {
+            var ser = new SaleService(req, false, false, 0);
+            return ser.Read();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Web.Http;
+using Selroro.Server.Controller.Abstract;
+using Selroro.Server.Service.Implementation;
+using Selroro.Server.Service.Model;
+
+namespace Selroro.Server.Controller
+{
+    [RoutePrefix("api/tag")]
+    public class TagController : AuthBaseController
+    {
+        private readonly TagService _ser = new TagService();
+
+        [HttpGet]
+        [Route("")]
+        public TagModels Read()
+        {
+            return _ser.Read();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using ServiceStack;
+
+namespace Selroro.Server.Query;
+
+public class QueryService: Service
+{    
+}

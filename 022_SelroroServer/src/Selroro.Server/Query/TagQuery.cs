@@ -1,0 +1,11 @@
+using Selroro.Server.Domain.Entities;
+using Selroro.Server.Query.Abstract;
+using ServiceStack;
+
+namespace Selroro.Server.Query;
+
+[Route("/tags")]
+public class TagQuery : QueryBase<TagEntity>
+{
+
+}

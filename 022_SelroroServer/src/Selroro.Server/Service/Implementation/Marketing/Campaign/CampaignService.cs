@@ -1,0 +1,10 @@
+namespace Selroro.Server.Service.Implementation.Marketing.Campaign
+{
+    public class CampaignService
+    {
+        public void Process()
+        {
+
+        }
+    }
+}

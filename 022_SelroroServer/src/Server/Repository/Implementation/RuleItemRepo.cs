@@ -1,0 +1,11 @@
+using Selroro.Server.Domain.Entities;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Persistence.Abstract;
+
+namespace Selroro.Server.Persistence.Implementation
+{
+    public class RuleItemRepo : RepoBase<RuleItem>
+    {
+        public RuleItemRepo() : base(true) { }
+    }
+}

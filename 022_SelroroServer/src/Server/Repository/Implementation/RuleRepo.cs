@@ -1,0 +1,12 @@
+using Selroro.Server.Domain.Entities;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Persistence.Abstract;
+
+namespace Selroro.Server.Persistence.Implementation
+{
+    
+    public class RuleRepo : RepoBase<Rule>
+    {
+        public RuleRepo() : base(true) { }
+    }
+}

@@ -1,0 +1,15 @@
+using Selroro.Server.Domain.Entities;
+using Selroro.Server.Persistence.Abstract;
+using Selroro.Server.Persistence.Extensions;
+using ServiceStack;
+
+
+namespace Selroro.Server.Persistence.Implementation
+{
+
+    public class TagRepo : RepoBase<TagEntity>
+    {
+    
+        public TagRepo() : base(true) { }
+    }
+}

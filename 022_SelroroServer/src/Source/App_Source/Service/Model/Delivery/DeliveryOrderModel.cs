@@ -1,0 +1,25 @@
+using Selroro.Server.Persistence.Entity.Delivery;
+using Selroro.Server.Service.Model.Invoice;
+using System;
+
+namespace Selroro.Server.Service.Model.Delivery
+{
+    public class DeliveryOrderModel : DeliveryOrderEntity
+    {
+        private InvoiceModel _invoice;
+
+        public InvoiceModel invoice { get => _invoice; set => _invoice = value; }
+
+        public DeliveryOrderModel()
+        {
+            datetime_create = DateTime.Now;
+        }
+    }
+
+    public class DeliveryOrderModels
+    {
+        private DeliveryOrderModel[] _order;
+
+        public DeliveryOrderModel[] order { get => _order; set => _order = value; }
+    }
+}

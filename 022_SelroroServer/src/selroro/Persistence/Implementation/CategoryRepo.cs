@@ -1,0 +1,15 @@
+using Selroro.Server.Domain.Entities;
+using Selroro.Server.Persistence.Abstract;
+using ServiceStack.Data;
+using ServiceStack.OrmLite;
+using Sentry;
+
+namespace Selroro.Server.Persistence.Implementation
+{
+    public class CategoryRepo : RepoBase<CategoryEntity>
+    {
+        public CategoryRepo() : base(true)
+        {
+        }
+    }
+}

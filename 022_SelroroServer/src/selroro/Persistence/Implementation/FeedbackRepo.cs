@@ -1,0 +1,15 @@
+using Selroro.Server.Domain.Entities;
+using Selroro.Server.Persistence.Abstract;
+using ServiceStack.Data;
+using ServiceStack.OrmLite;
+using Sentry;
+
+namespace Selroro.Server.Persistence.Implementation
+{
+    public class FeedbackRepo : RepoBase<FeedbackEntity>
+    {
+        public FeedbackRepo() : base(true)
+        {
+        }
+    }
+}
