@@ -95,9 +95,10 @@ public class JwtToken
 		                                   {
 			                                   ValidateIssuer = true,
 			                                   ValidateLifetime = true,
+			                                   ValidateAudience = false,
                                                ValidateIssuerSigningKey = true,
 			                                   ValidIssuer = _jwtOptions.Issuer,
-			                                   IssuerSigningKey = new RsaSecurityKey(rsa)
+			                                   IssuerSigningKey = new RsaSecurityKey(rsa) { CryptoProviderFactory = new CryptoProviderFactory { CacheSignatureProviders = false } }
 		                                   };
 		        try
 		        {

@@ -97,7 +97,7 @@ namespace Selroro.Identity
 			                                    ValidateAudience = false,
 			                                    ValidateIssuerSigningKey = true,
 			                                    ValidIssuer = _jwtOptions.Issuer,
-			                                    IssuerSigningKey = new RsaSecurityKey(rsa)
+			                                    IssuerSigningKey = new RsaSecurityKey(rsa) { CryptoProviderFactory = new CryptoProviderFactory { CacheSignatureProviders = false } }
 		                                    };
 		         try
 		         {
