@@ -8,6 +8,34 @@ if ! command -v dotnet >/dev/null; then
   echo "the .NET SDK (10.0) is needed on PATH" >&2; exit 1
 fi
 
+# MariaDB on 127.0.0.1:3306 with a data directory of its own, and a user and database for the tests.
+services=$PWD/.ci-services
+start_mariadb() {
+  if ! command -v mariadbd >/dev/null; then
+    apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mariadb-server mariadb-client >/dev/null || return 1
+  fi
+  if ! mariadb-admin --protocol=tcp -h127.0.0.1 -P3306 -uroot ping >/dev/null 2>&1; then
+    mkdir -p "$services"
+    if [ ! -d "$services/mariadb/mysql" ]; then
+      mariadb-install-db --user=root --datadir="$services/mariadb" --auth-root-authentication-method=normal >/dev/null || return 1
+    fi
+    mariadbd --user=root --datadir="$services/mariadb" --bind-address=127.0.0.1 --port=3306 \
+      --socket="$services/mariadb.sock" --pid-file="$services/mariadb.pid" --log-error="$services/mariadb.log" &
+    for _ in $(seq 60); do
+      mariadb-admin --protocol=tcp -h127.0.0.1 -P3306 -uroot ping >/dev/null 2>&1 && break
+      sleep 1
+    done
+  fi
+  mariadb --protocol=tcp -h127.0.0.1 -P3306 -uroot -e "
+    CREATE USER IF NOT EXISTS 'selroro'@'%' IDENTIFIED BY 'selroro';
+    CREATE USER IF NOT EXISTS 'selroro'@'localhost' IDENTIFIED BY 'selroro';
+    GRANT ALL PRIVILEGES ON *.* TO 'selroro'@'%' WITH GRANT OPTION;
+    GRANT ALL PRIVILEGES ON *.* TO 'selroro'@'localhost' WITH GRANT OPTION;
+    CREATE DATABASE IF NOT EXISTS selroro_test;"
+}
+start_mariadb || { echo "MariaDB did not start" >&2; echo "0 passed, 1 failed"; exit 1; }
+export SELRORO_TEST_DB="${SELRORO_TEST_DB:-Server=127.0.0.1;Port=3306;User ID=selroro;Password=selroro;Database=selroro_test}"
+
 log=$(mktemp)
 dotnet test Backend.sln 2>&1 | tee "$log"
 status=${PIPESTATUS[0]}

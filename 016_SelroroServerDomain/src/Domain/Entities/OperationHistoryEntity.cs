@@ -1,5 +1,4 @@
 using ServiceStack.DataAnnotations;
-using ServiceStack.Model;
 using System;
 using Selroro.Server.Domain.Abstract;
 using Selroro.Server.Domain.Enum.Status;

@@ -1,7 +1,6 @@
 using System;
 using Selroro.Server.Domain.Abstract;
 using ServiceStack.DataAnnotations;
-using ServiceStack.Model;
 
 namespace Selroro.Server.Domain.Entities
 {

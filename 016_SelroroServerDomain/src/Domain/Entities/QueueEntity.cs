@@ -2,7 +2,6 @@ using Selroro.Server.Domain.Abstract;
 using Selroro.Server.Domain.Models;
 using ServiceStack.DataAnnotations;
 using System;
-using ServiceStack.Model;
 
 namespace Selroro.Server.Domain.Entities
 {

@@ -1,6 +1,5 @@
 using Selroro.Server.Domain.Abstract;
 using ServiceStack.DataAnnotations;
-using ServiceStack.Model;
 
 namespace Selroro.Server.Domain.Entities
 {

@@ -2,7 +2,6 @@ using System;
 using Selroro.Server.Domain.Abstract;
 using Selroro.Server.Domain.Enum.Role;
 using ServiceStack.DataAnnotations;
-using ServiceStack.Model;
 
 namespace Selroro.Server.Domain.Entities
 {

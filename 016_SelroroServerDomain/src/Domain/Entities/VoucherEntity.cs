@@ -1,7 +1,6 @@
 using Selroro.Server.Domain.Abstract;
 using ServiceStack.DataAnnotations;
 using System;
-using ServiceStack.Model;
 
 namespace Selroro.Server.Domain.Entities
 {
