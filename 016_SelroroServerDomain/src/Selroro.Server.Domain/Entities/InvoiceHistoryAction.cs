@@ -1,0 +1,9 @@
+namespace Selroro.Server.Domain.Entities
+{
+    public enum InvoiceHistoryAction
+    {
+        ReprintAll,
+        ReprintKitchenSlip,
+        ReprintOrderSlip
+    }
+}

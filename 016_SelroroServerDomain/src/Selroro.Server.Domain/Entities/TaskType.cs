@@ -1,0 +1,8 @@
+namespace Selroro.Server.Domain.Entities
+{
+    public enum TaskType
+    {
+        Report,
+        report = Report
+    }
+}

@@ -1,0 +1,40 @@
+namespace Selroro.Server.Domain.Enum.Action
+{
+    public enum InvoiceAction
+    {
+        Create,
+        Open,
+        Save,
+        Check,
+        CheckPrint,
+        Calculate,
+        Display,
+        Pay,
+        Payment,
+        Payment_Worker,
+        PAYMENT_CHANGE,
+        Void,
+        Voided,
+        Void_And_Duplicate,
+        Duplicate,
+        Reprint,
+        Merge,
+        Switch,
+        Closed,
+        ClosingSumup,
+        Customer_Attach,
+        Delivery,
+        EditInvoiceItems,
+        Repair,
+        Return,
+        Sale,
+        SaleRefund,
+        UpdateRefund,
+        APPROVE,
+        POS_SELL,
+        RESTAURANT_SELL,
+        QRcode_Order_Pending,
+        QRcode_Order_Push,
+        QRcode_Order_Sync
+    }
+}

@@ -1,0 +1,9 @@
+namespace Selroro.Server.Domain.Enum.Action
+{
+    public enum ReportAction
+    {
+        GENERATE,
+        PRINT,
+        EMAIL
+    }
+}

@@ -1,0 +1,7 @@
+namespace Selroro.Server.Domain.Enum.Level
+{
+    public enum UIControlLevel
+    {
+        Manager
+    }
+}

@@ -1,0 +1,10 @@
+namespace Selroro.Server.Domain.Enum.Report
+{
+    public enum ReportType
+    {
+        SUMMARY,
+        ITEMIZED,
+        INVOICE,
+        ONDUTY
+    }
+}

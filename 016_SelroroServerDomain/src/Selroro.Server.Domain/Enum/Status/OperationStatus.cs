@@ -1,0 +1,8 @@
+namespace Selroro.Server.Domain.Enum.Status
+{
+    public enum OperationStatus
+    {
+        CLOSED,
+        OPEN
+    }
+}

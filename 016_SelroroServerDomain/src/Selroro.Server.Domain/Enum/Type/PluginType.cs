@@ -1,0 +1,6 @@
+namespace Selroro.Server.Domain.Enum.Type
+{
+    public enum PluginType
+    {
+    }
+}

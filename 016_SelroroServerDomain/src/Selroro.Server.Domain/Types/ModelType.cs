@@ -1,0 +1,9 @@
+namespace Selroro.Server.Domain.Types
+{
+    public enum ModelType
+    {
+        ITEM,
+        PAYMENT,
+        REVENUE
+    }
+}

@@ -1,0 +1,10 @@
+namespace Selroro.Server.Domain.Types
+{
+    public enum PrinterType
+    {
+        RECEIPT,
+        Kitchen,
+        Bar,
+        Service
+    }
+}

@@ -1,0 +1,6 @@
+namespace Selroro.Server.Domain.Types
+{
+    public enum SoupBaseType
+    {
+    }
+}

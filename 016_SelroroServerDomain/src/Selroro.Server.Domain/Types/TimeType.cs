@@ -1,0 +1,10 @@
+namespace Selroro.Server.Domain.Types
+{
+    public enum TimeType
+    {
+        RECENT,
+        DAY,
+        WEEK,
+        MONTH
+    }
+}

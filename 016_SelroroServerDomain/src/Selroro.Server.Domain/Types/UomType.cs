@@ -1,0 +1,11 @@
+namespace Selroro.Server.Domain.Types
+{
+    public enum UomType
+    {
+        Unit,
+        Single,
+        Quantity,
+        Weight,
+        Amount
+    }
+}
