@@ -29,6 +29,7 @@ using Action = Selroro.Server.Domain.Enum.Action;
 
 using Sentry;
 using Selroro.Server.Service.Implementation.Invoice;
+using Selroro.Interfaces;
 
 namespace Selroro.Server.Printing
 {
@@ -489,7 +490,7 @@ namespace Selroro.Server.Printing
 
                     if (!line.item.is_redeem && line.subtotal != line.subtotal_before_discount)
                     {
-                        if(line.discount_amount > 0 && line.discount_calc_type == CalcType.Amount)
+                        if(line.discount_amount > 0 && line.discount_calc_type == CalcType.FixedAmount)
                         {
                             var disc_amount = line.discount_amount.ToString("0.##");
                             g.DrawString($"${disc_amount} Off", body_font, brush, startX + columnGap1, startY + Offset);
@@ -713,7 +714,7 @@ namespace Selroro.Server.Printing
                 Offset += g.MeasureString("VERY", body_font).Height + 2;
             }
 
-            if (invoice.discount_type == CalcType.Amount && invoice.discount > 0)
+            if (invoice.discount_type == CalcType.FixedAmount && invoice.discount > 0)
             {
                 rect = new Rectangle((int)(startX + indent), (int)(startY + Offset), (int)(pdoc_width - indent), (int)g.MeasureString("A", body_font).Height);
 
@@ -735,7 +736,7 @@ namespace Selroro.Server.Printing
                 foreach(var discount in invoice.discount_list)
                 {
                     var discount_name = "";
-                    if (discount.discount_calc_type == CalcType.Amount)
+                    if (discount.discount_calc_type == CalcType.FixedAmount)
                     {
                         discount_name = _stringWrapper.Wrap($"{discount.name} CPN:", 18, this.BY_WORD);
                     }

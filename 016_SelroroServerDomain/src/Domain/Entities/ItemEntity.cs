@@ -3,6 +3,7 @@ using Selroro.Server.Domain.Types;
 using ServiceStack.DataAnnotations;
 using System.Collections.Generic;
 using System;
+using Selroro.Interfaces;
 
 namespace Selroro.Server.Domain.Entities
 {

@@ -5,7 +5,7 @@ namespace Selroro.Server.Domain.Models
 {
     public class Applying<T>
     {
-        public ApplyingType ApplyingType { get; set; } = Selroro.Interfaces.ApplyingType.ApplyOn;
+        public ApplyingType ApplyingType { get; set; } = Selroro.Interfaces.ApplyingType.INCLUSIVE;
 
         public List<T> ApplyingItems { get; set; } = new List<T>();
     }

@@ -1,5 +1,6 @@
 using Selroro.Server.Domain.Types;
 using System;
+using Selroro.Interfaces;
 
 namespace Selroro.Server.Domain.Models
 {

@@ -6,6 +6,7 @@ using Selroro.Server.Domain.Models;
 using Selroro.Server.Domain.Enum.State;
 using Selroro.Server.Domain.Types;
 using ServiceStack.DataAnnotations;
+using Selroro.Interfaces;
 
 namespace Selroro.Server.Domain.Entities
 {

@@ -1,4 +1,5 @@
 using Selroro.Server.Domain.Types;
+using Selroro.Interfaces;
 
 namespace Selroro.Server.Domain.Models
 {

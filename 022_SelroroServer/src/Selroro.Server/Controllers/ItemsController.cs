@@ -61,7 +61,7 @@ namespace Selroro.Server.Controllers
                 var rule = rules.Single(x => x.id == selectedRuleItem.Key);
                 foreach (var ruleItem in rule.rule_items)
                 {
-                    if (ruleItem.applying_type == ApplyingType.all)
+                    if (ruleItem.applying_type == ApplyingType.ALL)
                     {
                         res.data.ForEach(x => { 
                             x.Append(new Repricing(
@@ -71,7 +71,7 @@ namespace Selroro.Server.Controllers
                                 ruleItem.order_quota), selectedRuleItem.Value);
                         });
                     }
-                    else if (ruleItem.applying_type == ApplyingType.include && ruleItem.model == "category")
+                    else if (ruleItem.applying_type == ApplyingType.INCLUSIVE && ruleItem.model == "category")
                     {
                         res.data.Where(x => ruleItem.ids.Contains(x.category_id))
                         .ToList().ForEach(x => {
@@ -82,7 +82,7 @@ namespace Selroro.Server.Controllers
                                 ruleItem.order_quota), selectedRuleItem.Value);
                         });
                     }
-                    else if (ruleItem.applying_type == ApplyingType.include && ruleItem.model == "item")
+                    else if (ruleItem.applying_type == ApplyingType.INCLUSIVE && ruleItem.model == "item")
                     {
                         res.data.Where(x => ruleItem.ids.Contains(x.id))
                             .ToList().ForEach(x => { 
@@ -94,7 +94,7 @@ namespace Selroro.Server.Controllers
                             });
                         
                     }
-                    else if (ruleItem.applying_type == ApplyingType.exclude && ruleItem.model == "category")
+                    else if (ruleItem.applying_type == ApplyingType.EXCLUSIVE && ruleItem.model == "category")
                     {
                         res.data.Where(x => !ruleItem.ids.Contains(x.category_id))
                         .ToList().ForEach(x => {
@@ -105,7 +105,7 @@ namespace Selroro.Server.Controllers
                                 ruleItem.order_quota), selectedRuleItem.Value);
                         });
                     }
-                    else if (ruleItem.applying_type == ApplyingType.exclude && ruleItem.model == "item")
+                    else if (ruleItem.applying_type == ApplyingType.EXCLUSIVE && ruleItem.model == "item")
                     {
                         res.data.Where(x => !ruleItem.ids.Contains(x.id))
                             .ToList().ForEach(x => { 

@@ -2,6 +2,7 @@ using Selroro.Server.Domain.Abstract;
 using Selroro.Server.Domain.Types;
 using ServiceStack.DataAnnotations;
 using System;
+using Selroro.Interfaces;
 
 namespace Selroro.Server.Domain.Entities
 {

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 
 using Newtonsoft.Json;
+using Selroro.Interfaces;
 
 namespace Selroro.Server.Domain.Entities
 {

@@ -22,6 +22,7 @@ using Selroro.Server.Infrastructure;
 using Selroro.Server.Service.Implementation.License;
 using Selroro.Server.Service.Implementation.User;
 using Selroro.Server.Utils;
+using Selroro.Interfaces;
 
 namespace Selroro.Server.Printing {
     public class Receipt3 {
@@ -584,7 +585,7 @@ namespace Selroro.Server.Printing {
                 _offset += g.MeasureString("VERY", _bodyFont).Height + 2;
             }
 
-            if (Invoice.discount_type == CalcType.Fixed && Invoice.discount > 0) {
+            if (Invoice.discount_type == CalcType.FixedAmount && Invoice.discount > 0) {
                 Rectangle rectDiscount = new Rectangle((int) (_startX + _indent), (int) (_startY + _offset),
                     (int) (280 - _indent), (int) g.MeasureString("A", _bodyFont).Height);
                 g.DrawString("FLAT DISCOUNT:", _bodyFont, _brush, rectDiscount);
@@ -604,7 +605,7 @@ namespace Selroro.Server.Printing {
             if (Invoice.discount_list != null) {
                 foreach (InvoiceDiscount discount in Invoice.discount_list) {
                     string questLine = "";
-                    if (discount.discount_calc_type == CalcType.Fixed) {
+                    if (discount.discount_calc_type == CalcType.FixedAmount) {
                         questLine = _wrapper.Wrap(discount.name + " CPN:", 18, _byWord);
                     }
                     else if (discount.discount_calc_type == CalcType.Percentage) {
@@ -1022,7 +1023,7 @@ namespace Selroro.Server.Printing {
 
       
             if ((line.invoice_itemized[0]?.discount_amount > 0 || line.invoice_itemized[0]?.discount_percent > 0)) {
-                if (line.invoice_itemized[0].discount_calc_type == CalcType.Fixed) {
+                if (line.invoice_itemized[0].discount_calc_type == CalcType.FixedAmount) {
                     string lineRemisExp = "Flat Disc.";
                     g.DrawString(lineRemisExp, _bodyFont, _brush, _startX + _columnGap1, _startY + _offset);
                     g.DrawString("-" + line.invoice_itemized.Sum(x => x.discount_amount).ToString(), _bodyFont, _brush,

@@ -4,6 +4,7 @@ using Selroro.Server.Domain.Enum.State;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Domain.Types;
 using Selroro.Server.Persistence.Implementation;
+using Selroro.Interfaces;
 
 namespace Selroro.Server.Service.Implementation.Invoice;
 

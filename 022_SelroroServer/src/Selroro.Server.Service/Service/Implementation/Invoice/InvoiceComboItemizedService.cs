@@ -6,6 +6,7 @@ using Selroro.Server.Service.Implementation.Product.Combo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Selroro.Interfaces;
 
 namespace Selroro.Server.Service.Implementation.Invoice
 {
@@ -333,9 +334,9 @@ namespace Selroro.Server.Service.Implementation.Invoice
                     line.discount_calc_type = Domain.Types.CalcType.Percentage;
                     line.discount_percent = line.item.discount_percent;
                 }
-                else if (line.item.discount_calc_type == Domain.Types.CalcType.Amount && line.item.discount_amount > 0)
+                else if (line.item.discount_calc_type == Domain.Types.CalcType.FixedAmount && line.item.discount_amount > 0)
                 {
-                    line.discount_calc_type = Domain.Types.CalcType.Amount;
+                    line.discount_calc_type = Domain.Types.CalcType.FixedAmount;
                     line.discount_amount = line.item.discount_amount;
                 }
             }
@@ -346,7 +347,7 @@ namespace Selroro.Server.Service.Implementation.Invoice
                 line.discount_amount = Math.Round(subtotal * (line.discount_percent / 100), 2, MidpointRounding.AwayFromZero);
                 line.subtotal = Math.Max(0M, subtotal - line.discount_amount);
             }
-            else if (line.discount_calc_type == Domain.Types.CalcType.Amount && line.discount_amount > 0
+            else if (line.discount_calc_type == Domain.Types.CalcType.FixedAmount && line.discount_amount > 0
                 && (line.item.discountable || (line.item.discountable_member && line.customer_id_invoice != 0)))
             {
                 line.subtotal = Math.Max(0M, subtotal - line.discount_amount);

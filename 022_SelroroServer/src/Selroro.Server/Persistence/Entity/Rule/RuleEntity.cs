@@ -3,6 +3,7 @@ using Selroro.Enum;
 using Selroro.Server.Persistence.Entity.Abstract;
 using Selroro.Server.Service.Model.Type;
 using ServiceStack.DataAnnotations;
+using Selroro.Interfaces;
 
 namespace Selroro.Server.Persistence.Entity.Rule
 {

@@ -53,7 +53,7 @@ namespace Selroro.Server.Service.Implementation.Coupon
 
 			m.applying_item_list = new List<int>();
 			m.applying_category_list = new List<int>();
-			if (m.applying_product_type != Interfaces.ApplyingType.NonSpecific)
+			if (m.applying_product_type != Interfaces.ApplyingType.ALL)
 			{
 				if (!string.IsNullOrEmpty(m.applying_item_ids))
 				{
