@@ -36,6 +36,17 @@ start_mariadb() {
 start_mariadb || { echo "MariaDB did not start" >&2; echo "0 passed, 1 failed"; exit 1; }
 export SELRORO_TEST_DB="${SELRORO_TEST_DB:-Server=127.0.0.1;Port=3306;User ID=selroro;Password=selroro;Database=selroro_test}"
 
+# Mono runs the .NET Framework programs and their tests (dotnet test starts net48 test hosts under mono);
+# WinForms needs an X display: Xvfb on :99 where none is set.
+if ! dpkg -s mono-complete >/dev/null 2>&1 || ! command -v Xvfb >/dev/null; then
+  apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb >/dev/null \
+    || { echo "mono-complete and xvfb did not install" >&2; echo "0 passed, 1 failed"; exit 1; }
+fi
+if [ -z "${DISPLAY:-}" ]; then
+  [ -e /tmp/.X11-unix/X99 ] || { Xvfb :99 -nolisten tcp >/dev/null 2>&1 & sleep 1; }
+  export DISPLAY=:99
+fi
+
 log=$(mktemp)
 dotnet test Backend.sln 2>&1 | tee "$log"
 status=${PIPESTATUS[0]}

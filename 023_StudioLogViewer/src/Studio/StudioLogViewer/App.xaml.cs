@@ -1,0 +1,6 @@
+using System.Windows;
+
+namespace StudioLogViewer {
+    public partial class App : Application {
+    }
+}
