@@ -22,13 +22,13 @@ namespace Selroro.License.Client.Request
 
             switch (req.request)
             {
-                case RequestCode.REQ_OTP:
+                case RequestCode.REQUEST_FOR_OTP:
                     request_code = Enum.AuthRequestCode.OTPRequest;
                     break;
-                case RequestCode.AUTH:
+                case RequestCode.REQUEST_OTP_FOR_REGISTRATION:
                     request_code = Enum.AuthRequestCode.OTPRequest;
                     break;
-                case RequestCode.OTP:
+                case RequestCode.REQUEST_FOR_OTP_VERIFICATION:
                     request_code = Enum.AuthRequestCode.OTPVerify;
                     break;
             }

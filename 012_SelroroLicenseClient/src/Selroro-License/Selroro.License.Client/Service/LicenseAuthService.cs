@@ -26,11 +26,11 @@ namespace Selroro.License.Client.Service
         {
             switch (req.request)
             {
-                case RequestCode.OTP:
+                case RequestCode.REQUEST_FOR_OTP_VERIFICATION:
                     return RequestForOtpVerification(req);
-                case RequestCode.REQ_OTP:
+                case RequestCode.REQUEST_FOR_OTP:
                     return RequestForOtp(req);
-                case RequestCode.AUTH:
+                case RequestCode.REQUEST_OTP_FOR_REGISTRATION:
                     return RequestForOtp(req);
                 default:
                     return Default(req);
@@ -41,7 +41,7 @@ namespace Selroro.License.Client.Service
         {
             req.error = new ErrorModel
             {
-                code = ErrorCode.ERR_INVALID_ARG
+                code = ErrorCode.INVALID_REQUEST
             };
             return req;
         }
@@ -56,7 +56,7 @@ namespace Selroro.License.Client.Service
             {
                 req.error = new ErrorModel
                 {
-                    code = ErrorCode.ERROR
+                    code = ErrorCode.UNKNOWN_ERROR
                 };
                 return req;
             }
@@ -71,7 +71,7 @@ namespace Selroro.License.Client.Service
             {
                 req.error = new ErrorModel
                 {
-                    code = ErrorCode.ERROR
+                    code = ErrorCode.UNKNOWN_ERROR
                 };
                 return req;
             }
@@ -79,22 +79,22 @@ namespace Selroro.License.Client.Service
             switch (o.reason_code)
             {
                 case Enum.ResponseReasonCode.OTPExpired:
-                    req.error = ErrorHelper.Select(ErrorCode.ERR_OTP_EXPIRED);
+                    req.error = ErrorHelper.Select(ErrorCode.AUTH_OTP_SMS_VERIFY_OTP_EXPIRED);
                     break;
                 case Enum.ResponseReasonCode.OTPInvalid:
-                    req.error = ErrorHelper.Select(ErrorCode.ERR_OTP_WRONG);
+                    req.error = ErrorHelper.Select(ErrorCode.AUTH_OTP_SMS_VERFIY_OTP_INCORRECT);
                     break;
                 case Enum.ResponseReasonCode.OTPRequestDailyLimitExceeded:
-                    req.error = ErrorHelper.Select(ErrorCode.ERR_OTP_DAILY_LIMIT);
+                    req.error = ErrorHelper.Select(ErrorCode.AUTH_OTP_SMS_REQUEST_DAILY_LIMIT_EXCEEDED);
                     break;
                 case Enum.ResponseReasonCode.OTPRequestTooFrequent:
-                    req.error = ErrorHelper.Select(ErrorCode.ERR_OTP_COOLDOWN);
+                    req.error = ErrorHelper.Select(ErrorCode.AUTH_OTP_SMS_REQUEST_TOO_FREQUENT);
                     break;
                 case Enum.ResponseReasonCode.SMSServiceHasNoCredit:
-                    req.error = ErrorHelper.Select(ErrorCode.ERR_MISSING_SMS_CREDIT);
+                    req.error = ErrorHelper.Select(ErrorCode.SMS_DOES_NOT_HAVE_ENOUGH_CREDIT);
                     break;
                 default:
-                    req.error = ErrorHelper.Select(ErrorCode.ERROR);
+                    req.error = ErrorHelper.Select(ErrorCode.UNKNOWN_ERROR);
                     break;
             }
             return req;
@@ -110,7 +110,7 @@ namespace Selroro.License.Client.Service
             {
                 req.error = new ErrorModel
                 {
-                    code = ErrorCode.ERROR
+                    code = ErrorCode.UNKNOWN_ERROR
                 };
                 return req;
             }
@@ -125,7 +125,7 @@ namespace Selroro.License.Client.Service
             {
                 req.error = new ErrorModel
                 {
-                    code = ErrorCode.ERROR
+                    code = ErrorCode.UNKNOWN_ERROR
                 };
                 return req;
             }
@@ -133,22 +133,22 @@ namespace Selroro.License.Client.Service
             switch (o.reason_code)
             {
                 case Enum.ResponseReasonCode.OTPExpired:
-                    req.error = ErrorHelper.Select(ErrorCode.ERR_OTP_EXPIRED);
+                    req.error = ErrorHelper.Select(ErrorCode.AUTH_OTP_SMS_VERIFY_OTP_EXPIRED);
                     break;
                 case Enum.ResponseReasonCode.OTPInvalid:
-                    req.error = ErrorHelper.Select(ErrorCode.ERR_OTP_WRONG);
+                    req.error = ErrorHelper.Select(ErrorCode.AUTH_OTP_SMS_VERFIY_OTP_INCORRECT);
                     break;
                 case Enum.ResponseReasonCode.OTPRequestDailyLimitExceeded:
-                    req.error = ErrorHelper.Select(ErrorCode.ERR_OTP_DAILY_LIMIT);
+                    req.error = ErrorHelper.Select(ErrorCode.AUTH_OTP_SMS_REQUEST_DAILY_LIMIT_EXCEEDED);
                     break;
                 case Enum.ResponseReasonCode.OTPRequestTooFrequent:
-                    req.error = ErrorHelper.Select(ErrorCode.ERR_OTP_COOLDOWN);
+                    req.error = ErrorHelper.Select(ErrorCode.AUTH_OTP_SMS_REQUEST_TOO_FREQUENT);
                     break;
                 case Enum.ResponseReasonCode.SMSServiceHasNoCredit:
-                    req.error = ErrorHelper.Select(ErrorCode.ERR_MISSING_SMS_CREDIT);
+                    req.error = ErrorHelper.Select(ErrorCode.SMS_DOES_NOT_HAVE_ENOUGH_CREDIT);
                     break;
                 default:
-                    req.error = ErrorHelper.Select(ErrorCode.ERROR);
+                    req.error = ErrorHelper.Select(ErrorCode.UNKNOWN_ERROR);
                     break;
             }
             return req;

@@ -1,0 +1,6 @@
+namespace Selroro.License.Core.Model
+{
+    public interface IModel
+    {
+    }
+}

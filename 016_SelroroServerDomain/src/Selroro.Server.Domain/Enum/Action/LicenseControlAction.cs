@@ -1,0 +1,6 @@
+namespace Selroro.Server.Domain.Enum.Action
+{
+    public enum LicenseControlAction
+    {
+    }
+}
