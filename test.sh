@@ -9,6 +9,7 @@ if ! command -v dotnet >/dev/null; then
 fi
 
 # MariaDB on 127.0.0.1:3306 with a data directory of its own, and a user and database for the tests.
+# Not strict: the models leave [IgnoreOnInsert] NOT NULL columns out of an INSERT and count on their implicit default.
 services=$PWD/.ci-services
 start_mariadb() {
   if ! command -v mariadbd >/dev/null; then
@@ -31,7 +32,8 @@ start_mariadb() {
     CREATE USER IF NOT EXISTS 'selroro'@'localhost' IDENTIFIED BY 'selroro';
     GRANT ALL PRIVILEGES ON *.* TO 'selroro'@'%' WITH GRANT OPTION;
     GRANT ALL PRIVILEGES ON *.* TO 'selroro'@'localhost' WITH GRANT OPTION;
-    CREATE DATABASE IF NOT EXISTS selroro_test;"
+    CREATE DATABASE IF NOT EXISTS selroro_test;
+    SET GLOBAL sql_mode = 'ERROR_FOR_DIVISION_BY_ZERO,NO_AUTO_CREATE_USER,NO_ENGINE_SUBSTITUTION';"
 }
 start_mariadb || { echo "MariaDB did not start" >&2; echo "0 passed, 1 failed"; exit 1; }
 export SELRORO_TEST_DB="${SELRORO_TEST_DB:-Server=127.0.0.1;Port=3306;User ID=selroro;Password=selroro;Database=selroro_test}"

@@ -84,7 +84,8 @@ namespace EvveRia
             BitConverter.GetBytes((uint)1).CopyTo(inOption, 0);
             BitConverter.GetBytes((uint)keepAliveTime).CopyTo(inOption, 4);
             BitConverter.GetBytes((uint)keepAliveInterval).CopyTo(inOption, 8);
-            _client.Client.IOControl(IOControlCode.KeepAliveValues, inOption, null);
+            _client.Client.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.TcpKeepAliveTime, keepAliveTime / 1000);
+            _client.Client.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.TcpKeepAliveInterval, keepAliveInterval / 1000);
             try
             {
                 await _client.ConnectAsync(_terminalIpAddress, _port);

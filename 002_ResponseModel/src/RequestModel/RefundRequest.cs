@@ -1,0 +1,6 @@
+namespace PeldeVel.RequestModel
+{
+    public class RefundRequest : SaleRequest
+    {
+    }
+}
