@@ -1,6 +1,5 @@
 using System;
 using Selroro.Server.Domain.Abstract;
-using Selroro.Server.Domain.Enum.Role;
 using ServiceStack.DataAnnotations;
 
 namespace Selroro.Server.Domain.Entities

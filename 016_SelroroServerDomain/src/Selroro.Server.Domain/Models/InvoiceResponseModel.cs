@@ -1,3 +1,4 @@
+using Selroro.Interfaces;
 using Selroro.Server.Domain.Abstract;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Enum.Response;

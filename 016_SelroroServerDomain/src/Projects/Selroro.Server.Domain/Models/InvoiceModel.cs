@@ -188,7 +188,7 @@ namespace Selroro.Server.Domain.Models
 
             if (m.invoice_signature != null && !string.IsNullOrEmpty(m.invoice_signature.img))
             {
-                invoice_signature = new InvoiceSignatureModel(m);
+                invoice_signature = new InvoiceSignatureModel { id = m.invoice_signature.id, invoice_id = m.id, img = m.invoice_signature.img, is_delete = m.invoice_signature.is_delete };
             }
 
             if (m.customer_spend != null && m.customer_spend.Count > 0)

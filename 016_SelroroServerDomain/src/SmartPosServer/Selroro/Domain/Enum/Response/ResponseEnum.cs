@@ -1,3 +1,4 @@
+using Selroro.Interfaces;
 namespace Selroro.Server.Domain.Enum.Response
 {
     public class Error

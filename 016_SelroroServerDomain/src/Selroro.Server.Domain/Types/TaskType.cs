@@ -1,4 +1,4 @@
-namespace Selroro.Server.Domain.Entities
+namespace Selroro.Server.Domain.Types
 {
     public enum TaskType
     {

@@ -1,0 +1,10 @@
+namespace Selroro.Server.Domain.Types
+{
+    public enum TransactionType
+    {
+        Earn,
+        Spent,
+        Redeem,
+        Reverse
+    }
+}
