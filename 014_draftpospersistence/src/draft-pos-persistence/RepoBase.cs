@@ -18,7 +18,7 @@ namespace Selroro.Persistence.Shared
         /// returns connection 
         /// </summary>
         /// <returns></returns>
-        protected abstract OrmLiteConnectionFactory DbConnection();
+        public abstract OrmLiteConnectionFactory DbConnection();
 
         /// <summary>
         /// returns all rows in the table
@@ -432,7 +432,7 @@ namespace Selroro.Persistence.Shared
         /// save row to database
         /// returns true or false
         /// </summary>
-        public bool Save(T entity)
+        public virtual bool Save(T entity)
         {
             using (IDbConnection db = DbConnection().Open())
             {
@@ -577,7 +577,7 @@ namespace Selroro.Persistence.Shared
 
             foreach (var prop in allProperties)
             {
-                if ((prop.GetCustomAttributes(typeof(AliasAttribute), true)).Count() > 0)
+                if ((prop.GetCustomAttributes(typeof(AliasAttribute), true)).Count() > 0 && prop.IsDefined(typeof(PrimaryKeyAttribute), true))
                 {
                     alias = prop.GetCustomAttributes(typeof(AliasAttribute), true).FirstOrDefault() as AliasAttribute;
                 }

@@ -11,9 +11,9 @@ namespace ServiceStack.OrmLite
         private static IEnumerable<FieldDefinition> InsertFields(ModelDefinition model) =>
             model.FieldDefinitions.Where(f => !f.IgnoreOnInsert && !(f.IsPrimaryKey && f.AutoIncrement));
 
-        private static long InsertRow(IDbConnection db, object obj, bool selectIdentity)
+        private static long InsertRow<T>(IDbConnection db, T obj, bool selectIdentity)
         {
-            var model = ModelDefinition.For(obj.GetType());
+            var model = ModelDefinition.For(typeof(T));
             var fields = InsertFields(model).ToList();
             var p = fields.Select((f, i) => (Name: "@p" + i, Value: DbValues.ToDb(f.GetValue(obj)))).ToDictionary(x => x.Name, x => x.Value);
             var sql = $"INSERT INTO {DbValues.Quote(model.ModelName)} ({string.Join(",", fields.Select(f => DbValues.Quote(f.FieldName)))}) " +
@@ -36,9 +36,9 @@ namespace ServiceStack.OrmLite
             foreach (var obj in objs) InsertRow(db, obj, false);
         }
 
-        private static int UpdateRow(IDbConnection db, object obj)
+        private static int UpdateRow<T>(IDbConnection db, T obj)
         {
-            var model = ModelDefinition.For(obj.GetType());
+            var model = ModelDefinition.For(typeof(T));
             var fields = model.FieldDefinitions.Where(f => !f.IsPrimaryKey && !f.IgnoreOnUpdate).ToList();
             var p = fields.Select((f, i) => (Name: "@p" + i, Value: DbValues.ToDb(f.GetValue(obj)))).ToDictionary(x => x.Name, x => x.Value);
             p["@pk"] = DbValues.ToDb(model.PrimaryKey.GetValue(obj));
@@ -85,6 +85,9 @@ namespace ServiceStack.OrmLite
 
         public static Task<bool> SaveAsync<T>(this IDbConnection db, T obj, CancellationToken token = default) =>
             Task.FromResult(db.Save(obj));
+
+        public static Task<bool> SaveAsync<T>(this IDbConnection db, T obj, bool references, CancellationToken token = default) =>
+            Task.FromResult(db.Save(obj, references));
 
         /// <summary>Saves each row; the number of rows inserted.</summary>
         public static int SaveAll<T>(this IDbConnection db, IEnumerable<T> objs) => objs.Count(obj => db.Save(obj));

@@ -16,7 +16,7 @@ namespace Selroro.Payment.Repo
         }
 
 
-        protected override OrmLiteConnectionFactory DbConnection()
+        public override OrmLiteConnectionFactory DbConnection()
         {
             return new OrmLiteConnectionFactory(_extOptions.ConnString, ServiceStack.OrmLite.MySqlDialect.Provider);
         }

@@ -12,7 +12,7 @@ using ServiceStack;
 using ServiceStack.Data;
 using ServiceStack.OrmLite;
 using Selroro.Server.Domain.Abstract;
-using Selroro.Server.Persistence.Common;
+using Selroro.Core.Common;
 using Sentry;
 
 namespace Selroro.Server.Persistence.Abstract
@@ -151,12 +151,12 @@ namespace Selroro.Server.Persistence.Abstract
                     if (all)
                     {
                         exp = ServiceStack.OrmLite.OrmLiteReadExpressionsApi.From<T>(Database)
-                            .Where(x => ((EntityBase)(object)x).Id >= start_id);
+                            .Where($"{ReadTablePrimaryId<T>()} >= {start_id}");
                     }
                     else
                     {
                         exp = ServiceStack.OrmLite.OrmLiteReadExpressionsApi.From<T>(Database)
-                            .Where(x => ((EntityBase)(object)x).Id >= start_id)
+                            .Where($"{ReadTablePrimaryId<T>()} >= {start_id}")
                             .And($"is_delete = {is_delete}");
                     }
                 }
@@ -165,13 +165,13 @@ namespace Selroro.Server.Persistence.Abstract
                     if (all)
                     {
                         exp = ServiceStack.OrmLite.OrmLiteReadExpressionsApi.From<T>(Database)
-                            .Where(x => ((EntityBase)(object)x).Id >= start_id)
+                            .Where($"{ReadTablePrimaryId<T>()} >= {start_id}")
                             .And(x => (((EntityBase)(object)x).store_id == _store_id));
                     }
                     else
                     {
                         exp = ServiceStack.OrmLite.OrmLiteReadExpressionsApi.From<T>(Database)
-                            .Where(x => ((EntityBase)(object)x).Id >= start_id)
+                            .Where($"{ReadTablePrimaryId<T>()} >= {start_id}")
                             .And(x => (((EntityBase)(object)x).store_id == _store_id))
                             .And($"is_delete = {is_delete}");
                     }

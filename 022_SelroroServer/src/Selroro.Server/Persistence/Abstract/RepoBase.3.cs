@@ -5,7 +5,7 @@ using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Selroro.Server.Domain.Abstract;
-using Selroro.Server.Persistence.Common;
+using Selroro.Core.Common;
 using ServiceStack;
 using ServiceStack.OrmLite;
 

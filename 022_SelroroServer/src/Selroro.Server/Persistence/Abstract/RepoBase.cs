@@ -1,6 +1,6 @@
 using System.Linq.Expressions;
 using Selroro.Server.Domain.Abstract;
-using Selroro.Server.Persistence.Common;
+using Selroro.Core.Common;
 using ServiceStack.OrmLite;
 
 namespace Selroro.Server.Persistence.Abstract;
@@ -13,7 +13,7 @@ public abstract partial class RepoBase<T> : IRepo<T>
         using var db = await DbConnection().OpenAsync(cancellationToken);
         if (_stores) return await db.ExistsAsync<T>((object)query, cancellationToken);
 
-        var qry = db.From<T>().Where(x => ((EntityBase)x).store_id == _store_id).And(query);
+        var qry = db.From<T>().Where(x => ((EntityBase)(object)x).store_id == _store_id).And(query);
         return await db.ExistsAsync<T>(qry, cancellationToken);
     }
 
@@ -22,7 +22,7 @@ public abstract partial class RepoBase<T> : IRepo<T>
         using var db = await DbConnection().OpenAsync(cancellationToken);
         if (_stores) return await db.ExistsAsync<T>(expression, cancellationToken);
 
-        var qry = db.From<T>().Where(x => ((EntityBase)x).store_id == _store_id).And(expression);
+        var qry = db.From<T>().Where(x => ((EntityBase)(object)x).store_id == _store_id).And(expression);
         return await db.ExistsAsync<T>(qry, cancellationToken);
     }
 
@@ -34,7 +34,7 @@ public abstract partial class RepoBase<T> : IRepo<T>
         if (_stores) results = await db.LoadSelectAsync(predicate, null, token);
         else
         {
-            var qry = db.From<T>().Where(x => ((EntityBase)x).store_id == _store_id);
+            var qry = db.From<T>().Where(x => ((EntityBase)(object)x).store_id == _store_id);
             results = await db.LoadSelectAsync(qry.And(predicate), include, token);
         }
 
@@ -47,7 +47,7 @@ public abstract partial class RepoBase<T> : IRepo<T>
 
         if (_stores) return await db.SelectAsync<T>(cancellationToken);
 
-        var qry = db.From<T>().Where(x => ((EntityBase)x).store_id == _store_id);
+        var qry = db.From<T>().Where(x => ((EntityBase)(object)x).store_id == _store_id);
         return await db.SelectAsync(qry, cancellationToken);
     }
 
@@ -60,7 +60,7 @@ public abstract partial class RepoBase<T> : IRepo<T>
             results = await db.SelectAsync<T>($"id = {id}", cancellationToken);
         else
         {
-            var qry = db.From<T>().Where(x => ((EntityBase)x).store_id == _store_id);
+            var qry = db.From<T>().Where(x => ((EntityBase)(object)x).store_id == _store_id);
             results = await db.SelectAsync(qry.And($"{ReadTablePrimaryId<T>()} = {id}"), cancellationToken);
         }
 

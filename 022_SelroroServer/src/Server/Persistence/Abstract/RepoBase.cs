@@ -14,7 +14,7 @@ using Selroro.Interfaces;
 
 namespace Selroro.Server.Persistence.Abstract
 {
-    public abstract partial class RepoBase<T> : Common.IRepo<T> where T : class, new()
+    public abstract partial class RepoBase<T> : Selroro.Core.Common.IRepo<T> where T : class, new()
     {
                               
         protected readonly bool _stores;

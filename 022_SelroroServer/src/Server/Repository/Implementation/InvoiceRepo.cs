@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Selroro.Server.Persistence.Abstract;
-using Selroro.Server.Persistence.Extensions;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Enum;
 using Selroro.Server.Extensions;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Selroro.Server.Persistence.Abstract;
-using Selroro.Server.Persistence.Extensions;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Enum;
 using ServiceStack.OrmLite;

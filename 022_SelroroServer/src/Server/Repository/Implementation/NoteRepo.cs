@@ -1,6 +1,5 @@
 using System.Linq;
 using Selroro.Server.Persistence.Abstract;
-using Selroro.Server.Persistence.Extensions;
 using Selroro.Server.Domain.Entities;
 using ServiceStack.OrmLite;
 

@@ -1,6 +1,5 @@
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Persistence.Abstract;
-using Selroro.Server.Persistence.Extensions;
 using ServiceStack;
 
 

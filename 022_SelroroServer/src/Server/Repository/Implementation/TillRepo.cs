@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Selroro.Server.Persistence.Abstract;
-using Selroro.Server.Persistence.Extensions;
 using Selroro.Server.Domain.Entities;
 using ServiceStack.OrmLite;
 

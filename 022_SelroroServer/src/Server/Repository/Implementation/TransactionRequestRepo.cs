@@ -1,7 +1,6 @@
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Persistence.Abstract;
-using Selroro.Server.Persistence.Extensions;
-using Status = Selroro.Server.Domain.Abstraction.Status;
+using Status = Selroro.Server.Domain.Enum.Status;
 
 namespace Selroro.Server.Persistence.Implementation
 {

@@ -3,7 +3,6 @@ namespace Selroro.Server.Persistence.Implementation
     using System;
     using Selroro.Server.Domain.Entities;
     using Selroro.Server.Persistence.Abstract;
-    using Selroro.Server.Persistence.Extensions;
     using ServiceStack.OrmLite;
     using Status = Domain.Enum.Status;
 

@@ -50,5 +50,13 @@ namespace Selroro.Server.Persistence.Implementation
             return temp.FirstOrDefault();
             
         }
+
+        public List<CustomerEntity> GetDuplicates()
+        {
+            using (IDbConnection conn = DbConnection().Open())
+            {
+                return conn.Select<CustomerEntity>("is_delete = 0 AND phone_no IN (SELECT phone_no FROM customer WHERE is_delete = 0 GROUP BY phone_no HAVING COUNT(*) > 1)");
+            }
+        }
     }
 }

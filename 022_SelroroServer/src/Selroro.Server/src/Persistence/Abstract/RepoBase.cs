@@ -2,8 +2,8 @@ using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using ServiceStack.OrmLite;
 using Selroro.Server.Domain.Abstract;
-using Selroro.Server.Domain.Enums;
-using Selroro.Server.Persistence.Common;
+using Selroro.Server.Domain.Enum;
+using Selroro.Core.Common;
 
 namespace Selroro.Server.Persistence.Abstract
 {
