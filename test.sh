@@ -34,6 +34,12 @@ start_mariadb() {
     CREATE DATABASE IF NOT EXISTS selroro_test;"
 }
 start_mariadb || { echo "MariaDB did not start" >&2; echo "0 passed, 1 failed"; exit 1; }
+
+# Mono: dotnet test runs the net48 tests (019 RemoteStudioComm) under it.
+if ! command -v mono >/dev/null; then
+  { apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete >/dev/null; } \
+    || { echo "mono-complete did not install" >&2; echo "0 passed, 1 failed"; exit 1; }
+fi
 export SELRORO_TEST_DB="${SELRORO_TEST_DB:-Server=127.0.0.1;Port=3306;User ID=selroro;Password=selroro;Database=selroro_test}"
 
 log=$(mktemp)

@@ -1,0 +1,8 @@
+namespace RemoteStudioComm
+{
+    public class TaskResult
+    {
+        public bool IsSuccess { get; set; }
+        public string ErrorMessage { get; set; }
+    }
+}
