@@ -36,6 +36,12 @@ start_mariadb() {
 start_mariadb || { echo "MariaDB did not start" >&2; echo "0 passed, 1 failed"; exit 1; }
 export SELRORO_TEST_DB="${SELRORO_TEST_DB:-Server=127.0.0.1;Port=3306;User ID=selroro;Password=selroro;Database=selroro_test}"
 
+# Mono runs the Studio's .NET Framework programs (the peer service test starts 018's peer.exe under it).
+if ! command -v mono >/dev/null; then
+  apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete >/dev/null \
+    || { echo "Mono could not be installed" >&2; echo "0 passed, 1 failed"; exit 1; }
+fi
+
 log=$(mktemp)
 dotnet test Backend.sln 2>&1 | tee "$log"
 status=${PIPESTATUS[0]}
