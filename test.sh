@@ -37,14 +37,10 @@ start_mariadb() {
 }
 start_mariadb || { echo "MariaDB did not start" >&2; echo "0 passed, 1 failed"; exit 1; }
 
-# Mono: dotnet test runs the net48 tests (019 RemoteStudioComm) under it.
-if ! command -v mono >/dev/null; then
-  { apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete >/dev/null; } \
-    || { echo "mono-complete did not install" >&2; echo "0 passed, 1 failed"; exit 1; }
-fi
 export SELRORO_TEST_DB="${SELRORO_TEST_DB:-Server=127.0.0.1;Port=3306;User ID=selroro;Password=selroro;Database=selroro_test}"
 
-# Mono runs the .NET Framework programs and their tests (dotnet test starts net48 test hosts under mono);
+# Mono runs the Studio's .NET Framework programs and their tests (dotnet test starts net48 test hosts
+# under mono; the peer service test starts 018's peer.exe under it);
 # WinForms needs an X display: Xvfb on :99 where none is set.
 if ! dpkg -s mono-complete >/dev/null 2>&1 || ! command -v Xvfb >/dev/null; then
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb >/dev/null \
