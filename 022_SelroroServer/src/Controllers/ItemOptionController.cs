@@ -1,6 +1,6 @@
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Product.Item;
-using Selroro.Server.Service.Model.Product.Item;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

@@ -3,8 +3,8 @@ using System.Web.Http;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Kitchen;
 using Selroro.Server.Service.Implementation.Till;
-using Selroro.Server.Service.Model.Kitchen;
-using Selroro.Server.Service.Model.Till;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

@@ -3,8 +3,8 @@ using System.Web.Http;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Kitchen;
 using Selroro.Server.Service.Implementation.Layout.Pax;
-using Selroro.Server.Service.Model.Kitchen;
-using Selroro.Server.Service.Model.Layout.Pax;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

@@ -7,8 +7,8 @@ using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Helper;
 using Selroro.Server.Middleware;
 using Selroro.Server.Service.Implementation.Payment; 
-using Selroro.Server.Service.Model.Payment;
-using Selroro.Server.Service.Model.User; 
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models; 
 
 namespace Selroro.Server.Controller
 {

@@ -2,8 +2,8 @@ using System;
 using System.Web.Http;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Addon;
-using Selroro.Server.Service.Model.Payment;
-using Selroro.Server.Service.Model.Till;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
 using Selroro.Server.Utils;
 using ServiceStack.OrmLite;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Web.Http;
 using Selroro.Server.Controller.Abstract;
-using Selroro.Server.Service.Model.Product.Category;
+using Selroro.Server.Domain.Models;
 using Selroro.Server.Service.Implementation.Product.Category;
 using Selroro.Server.Utils;
 

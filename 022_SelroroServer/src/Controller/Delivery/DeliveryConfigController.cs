@@ -1,6 +1,6 @@
 using System.Web.Http;
 using Selroro.Server.Controller.Abstract;
-using Selroro.Server.Service.Model.Config;
+using Selroro.Server.Domain.Models;
 using Selroro.Server.Service.Implementation.Setting;
 using Selroro.Server.Utils;
 

@@ -1,18 +1,18 @@
 using System;
 using System.Web.Http;
-using Selroro.Server.Service.Model.Marketing.Coupon;
+using Selroro.Server.Domain.Models;
 using Selroro.Server.Service.Implementation.Coupon;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Customer;
 using Selroro.Server.Service.Model.Customer;
-using Selroro.Server.Service.Enum.Response;
-using Selroro.Server.Service.Model.Status;
-using Selroro.Server.Service.Enum.Action;
-using Selroro.Server.Service.Model.User;
+using Selroro.Server.Domain.Enum.Response;
+using Selroro.Server.Domain.Enum.Status;
+using Selroro.Server.Domain.Enum.Action;
+using Selroro.Server.Domain.Models;
 using Selroro.Server.Service.Implementation.Account;
-using Selroro.Server.Service.Model.Day;
-using Selroro.Server.Service.Model.Unit;
-using Selroro.Server.Service.Model.Othe;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
 using Selroro.Server.Utils;
 
 namespace Selroro.Server.Controller.Delivery

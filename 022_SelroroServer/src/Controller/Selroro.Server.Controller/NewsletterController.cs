@@ -1,5 +1,5 @@
 using Selroro.Server.Service.Implementation.Marketing.Newsletter;
-using Selroro.Server.Service.Model.Marketing.Newsletter;
+using Selroro.Server.Domain.Models;
 using System.Web.Http;
 
 namespace Selroro.Server.Controller

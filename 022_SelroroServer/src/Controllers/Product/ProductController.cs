@@ -8,10 +8,10 @@ using Selroro.Server.Middleware;
 using Selroro.Server.Service.Error;
 using Selroro.Server.Service.Implementation.Payment;
 using Selroro.Server.Service.Implementation.Product;
-using Selroro.Server.Service.Model.Payment;
-using Selroro.Server.Service.Model.Product;
-using Selroro.Server.Service.Model.Setting;
-using Selroro.Server.Service.Model.User;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

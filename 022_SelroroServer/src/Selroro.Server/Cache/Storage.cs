@@ -1,5 +1,5 @@
-using Selroro.Server.Service.Model.Config;
-using Selroro.Server.Service.Model.Device;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

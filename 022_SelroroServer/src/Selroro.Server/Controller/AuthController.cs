@@ -8,13 +8,13 @@ using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Service.Enum.Model.Setting;
 using Selroro.Server.Service.Implementation.SMS;
-using Selroro.Server.Service.Model.Device;
-using Selroro.Server.Service.Model.License;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
 using Selroro.Server.Util.Extension;
 using Selroro.Server.Cache;
 using Type = Selroro.Server.Service.Model.Type;
 using Selroro.Error;
-using Selroro.Server.Persistence.Entity.Customer;
+using Selroro.Server.Domain.Entities;
 
 namespace Selroro.Server.Controller
 {

@@ -1,16 +1,16 @@
 using Selroro.Server.Controller.Abstract;
-using Selroro.Server.Persistence.Entity.Purchase;
+using Selroro.Server.Domain.Entities;
 using System.Web.Http;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Service.Enum.Entity.Purchase;
 using Selroro.Server.Service.Enum.Entity.Receivable;
 using Selroro.Server.Service.Enum.Model;
 using Selroro.Server.Service.Implementation.Bell;
-using Selroro.Server.Service.Model.Bell;
-using Selroro.Server.Service.Model.Purchase.Supplier;
-using Selroro.Server.Service.Model.Report;
-using Selroro.Server.Service.Model.Report.Statement;
-using Selroro.Server.Service.Model.Type;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Types;
 using Selroro.Server.Util.Extension;
 using S  = Selroro.Server.Service.Model.Receivable.Statement;
 

@@ -1,7 +1,7 @@
 using System.Web.Http;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Chart;
-using Selroro.Server.Service.Model.Chart;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

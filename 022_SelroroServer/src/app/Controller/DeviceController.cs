@@ -2,7 +2,7 @@ using System.Web.Http;
 using Selroro.Enum;
 using Selroro.Error;
 using Selroro.Server.Controller.Abstract;
-using Selroro.Server.Service.Model.Device;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

@@ -1,7 +1,7 @@
 using System.Web.Http;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Discount;
-using Selroro.Server.Service.Model.Marketing.Discount;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

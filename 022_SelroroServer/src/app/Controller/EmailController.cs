@@ -1,6 +1,6 @@
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Email;
-using Selroro.Server.Service.Model.Email;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

@@ -1,7 +1,7 @@
 using System.Web.Http.Description;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Middleware;
-using Selroro.Server.Service.Enum.Response;
+using Selroro.Server.Domain.Enum.Response;
 using Selroro.Server.Service.Implementation.Delivery;
 using Selroro.Server.Service.Model.Invoice;
 

@@ -2,7 +2,7 @@ using System;
 using System.Web.Http.Description;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Product.Item;
-using Selroro.Server.Service.Model.Product.Item;
+using Selroro.Server.Domain.Models;
 using Selroro.Server.Utils;
 
 namespace Selroro.Server.Controller.Delivery

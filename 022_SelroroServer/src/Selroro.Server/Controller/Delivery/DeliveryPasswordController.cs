@@ -1,10 +1,10 @@
 using System;
 using System.Web.Http.Description;
 using Selroro.Server.Controller.Abstract;
-using Selroro.Server.Service.Enum.Request;
-using Selroro.Server.Service.Enum.Response;
+using Selroro.Server.Domain.Enum.Request;
+using Selroro.Server.Domain.Enum.Response;
 using Selroro.Server.Service.Implementation.Delivery;
-using Selroro.Server.Service.Model.Status;
+using Selroro.Server.Domain.Enum.Status;
 using Selroro.Server.Utils;
 
 namespace Selroro.Server.Controller.Delivery

@@ -1,7 +1,7 @@
 using System.Web.Http.Description;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Payment;
-using Selroro.Server.Service.Model.Payment;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller.Delivery
 {

@@ -1,5 +1,5 @@
 using Selroro.Server.Controller.Abstract;
-using Selroro.Server.Service.Enum.Request;
+using Selroro.Server.Domain.Enum.Request;
 using Selroro.Server.Service.Implementation.Connection;
 
 namespace Selroro.Server.Controller

@@ -1,6 +1,6 @@
 using System.Web.Http;
 using Selroro.Server.Controller.Abstract;
-using Selroro.Server.Service.Enum.Request;
+using Selroro.Server.Domain.Enum.Request;
 using Selroro.Server.Service.Implementation.Report;
 
 namespace Selroro.Server.Controller

@@ -1,6 +1,6 @@
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Automation.Rule;
-using Selroro.Server.Service.Model.Automation.Rule;
+using Selroro.Server.Domain.Models;
 using System.Web.Http;
 
 namespace Selroro.Server.Controller

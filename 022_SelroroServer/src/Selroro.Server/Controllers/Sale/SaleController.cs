@@ -2,7 +2,7 @@ using System.Web.Http;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Enum.Request.Abstract;
 using Selroro.Server.Service.Implementation.Sale;
-using Selroro.Server.Service.Model.Sale;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

@@ -1,6 +1,6 @@
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Shop;
-using Selroro.Server.Service.Model.Shop;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

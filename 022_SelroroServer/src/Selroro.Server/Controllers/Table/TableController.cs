@@ -1,5 +1,5 @@
 using Selroro.Server.Controller.Abstract;
-using Selroro.Server.Service.Model.Layout;
+using Selroro.Server.Domain.Models;
 using System.Web.Http;
 using Selroro.Server.Service.Implementation.Layout;
 

@@ -1,6 +1,6 @@
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Automation;
-using Selroro.Server.Service.Model.Automation;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

@@ -1,6 +1,6 @@
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Till;
-using Selroro.Server.Service.Model.Till;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

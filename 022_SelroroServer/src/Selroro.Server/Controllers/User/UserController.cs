@@ -1,6 +1,6 @@
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.User;
-using Selroro.Server.Service.Model.User;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

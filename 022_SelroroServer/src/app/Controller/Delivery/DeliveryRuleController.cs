@@ -2,7 +2,7 @@ using System.Web.Http;
 using System.Web.Http.Description;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation.Automation.Rule;
-using Selroro.Server.Service.Model.Automation.Rule;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller.Delivery
 {

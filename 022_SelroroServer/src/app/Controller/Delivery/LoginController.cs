@@ -4,9 +4,9 @@ using System.Web.Http;
 using System.Web.Http.Description;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Middleware;
-using Selroro.Server.Service.Enum.Response;
+using Selroro.Server.Domain.Enum.Response;
 using Selroro.Server.Service.Implementation.Delivery;
-using Selroro.Server.Service.Model.Status;
+using Selroro.Server.Domain.Enum.Status;
 using Selroro.Server.Utils;
 
 namespace Selroro.Server.Controller.Delivery

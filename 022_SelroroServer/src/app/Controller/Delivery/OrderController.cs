@@ -3,10 +3,10 @@ using System.Text;
 using System.Web.Http;
 using System.Web.Http.Description;
 using Selroro.Server.Controller.Abstract;
-using Selroro.Server.Service.Enum.Response;
+using Selroro.Server.Domain.Enum.Response;
 using Selroro.Server.Service.Implementation.Delivery;
 using Selroro.Server.Service.Model.Customer;
-using Selroro.Server.Service.Model.Status;
+using Selroro.Server.Domain.Enum.Status;
 
 namespace Selroro.Server.Controller.Delivery
 {

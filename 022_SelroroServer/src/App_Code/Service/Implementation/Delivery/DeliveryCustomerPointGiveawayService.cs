@@ -1,4 +1,4 @@
-using Selroro.Server.Persistence.Entity.Delivery;
+using Selroro.Server.Domain.Entities;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Service.Model.Customer;
 using Selroro.Server.Service.Model.Delivery;

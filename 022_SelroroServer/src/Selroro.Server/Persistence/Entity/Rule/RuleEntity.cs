@@ -1,7 +1,7 @@
 using System;
 using Selroro.Enum;
-using Selroro.Server.Persistence.Entity.Abstract;
-using Selroro.Server.Service.Model.Type;
+using Selroro.Server.Domain.Abstract;
+using Selroro.Server.Domain.Types;
 using ServiceStack.DataAnnotations;
 using Selroro.Interfaces;
 

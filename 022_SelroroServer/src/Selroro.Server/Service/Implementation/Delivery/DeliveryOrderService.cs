@@ -1,15 +1,15 @@
 using Newtonsoft.Json;
 using Selroro.Server.Cache;
 using Selroro.Server.Helper;
-using Selroro.Server.Persistence.Entity.Delivery;
+using Selroro.Server.Domain.Entities;
 using Selroro.Server.Persistence.Implementation;
-using Selroro.Server.Service.Enum.Response;
+using Selroro.Server.Domain.Enum.Response;
 using Selroro.Server.Service.Implementation.Invoice;
-using Selroro.Server.Service.Model.Connection;
+using Selroro.Server.Domain.Models;
 using Selroro.Server.Service.Model.Customer;
 using Selroro.Server.Service.Model.Delivery;
 using Selroro.Server.Service.Model.Invoice;
-using Selroro.Server.Service.Model.Status;
+using Selroro.Server.Domain.Enum.Status;
 using System.Collections.Generic;
 using System.Threading;
 

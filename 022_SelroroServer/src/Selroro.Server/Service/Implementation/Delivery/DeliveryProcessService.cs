@@ -1,7 +1,7 @@
-using Selroro.Server.Service.Enum.Action;
+using Selroro.Server.Domain.Enum.Action;
 using Selroro.Server.Service.Implementation.Invoice;
 using Selroro.Server.Service.Model.Invoice;
-using Selroro.Server.Service.Model.Status;
+using Selroro.Server.Domain.Enum.Status;
 using Selroro.Server.Socket;
 
 namespace Selroro.Server.Service.Implementation.Delivery

@@ -1,12 +1,12 @@
 using Selroro.Server.Helper;
-using Selroro.Server.Persistence.Entity.Invoice;
+using Selroro.Server.Domain.Entities;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Service.Implementation.Customer;
 using Selroro.Server.Service.Implementation.Layout;
 using Selroro.Server.Service.Implementation.Payment;
 using Selroro.Server.Service.Model.Customer;
 using Selroro.Server.Service.Model.Invoice;
-using Selroro.Server.Service.Model.Payment;
+using Selroro.Server.Domain.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-using Selroro.Server.Service.Model.Device;
+using Selroro.Server.Domain.Models;
 using System;
 using System.Collections.Generic;
 

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Selroro.Server.Persistence.Entity.Queue;
+using Selroro.Server.Domain.Entities;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Service.Implementation.Layout.Pax;
-using Selroro.Server.Service.Model.Queue;
-using Selroro.Server.Service.Model.Status;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Enum.Status;
 using Selroro.Server.Utils;
 
 namespace Selroro.Server.Service.Implementation.Queue

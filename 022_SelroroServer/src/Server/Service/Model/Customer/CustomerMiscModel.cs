@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
-using Selroro.Server.Persistence.Entity.Customer;
-using Selroro.Server.Service.Model.Marketing.Coupon;
+using Selroro.Server.Domain.Entities;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Service.Model.Customer
 {

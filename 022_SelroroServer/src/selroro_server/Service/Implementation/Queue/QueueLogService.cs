@@ -1,6 +1,6 @@
-using Selroro.Server.Persistence.Entity.Queue;
+using Selroro.Server.Domain.Entities;
 using Selroro.Server.Persistence.Implementation;
-using Selroro.Server.Service.Model.Queue;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Service.Implementation.Queue
 {

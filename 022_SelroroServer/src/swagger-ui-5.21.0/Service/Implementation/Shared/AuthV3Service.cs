@@ -4,7 +4,7 @@ using Selroro.License.Client.Service;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Interfaces;
 using Selroro.Server.Controller.Abstract;
-using Selroro.Server.Persistence.Entity.Customer;
+using Selroro.Server.Domain.Entities;
 
 namespace Selroro.Server.Controller
 {

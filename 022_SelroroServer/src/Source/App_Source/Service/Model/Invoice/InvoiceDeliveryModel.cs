@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
-using Selroro.Server.Persistence.Entity.Delivery;
-using Selroro.Server.Service.Enum.Action;
-using Selroro.Server.Service.Model.Type;
+using Selroro.Server.Domain.Entities;
+using Selroro.Server.Domain.Enum.Action;
+using Selroro.Server.Domain.Types;
 using System;
 
 namespace Selroro.Server.Service.Model.Invoice

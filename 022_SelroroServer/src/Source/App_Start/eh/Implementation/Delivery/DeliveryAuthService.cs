@@ -1,12 +1,12 @@
 using Twilio.Rest.Api.V2010.Account;
 using Twilio.Types;
 using Twilio;
-using Selroro.Server.Persistence.Entity.Customer;
-using Selroro.Server.Persistence.Entity.Delivery;
+using Selroro.Server.Domain.Entities;
+using Selroro.Server.Domain.Entities;
 using Selroro.Server.Persistence.Implementation;
-using Selroro.Server.Service.Enum.Request;
-using Selroro.Server.Service.Enum.Response;
-using Selroro.Server.Service.Model.Status;
+using Selroro.Server.Domain.Enum.Request;
+using Selroro.Server.Domain.Enum.Response;
+using Selroro.Server.Domain.Enum.Status;
 using Selroro.Server.Utils;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
-using Selroro.Server.Service.Enum.Request;
-using Selroro.Server.Service.Enum.Response;
-using Selroro.Server.Service.Model.Status;
+using Selroro.Server.Domain.Enum.Request;
+using Selroro.Server.Domain.Enum.Response;
+using Selroro.Server.Domain.Enum.Status;
 
 namespace Selroro.Server.Service.Implementation.Delivery
 {

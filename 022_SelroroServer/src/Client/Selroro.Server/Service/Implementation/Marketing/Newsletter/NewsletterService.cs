@@ -1,8 +1,8 @@
 using Selroro.Server.Helper;
 using Selroro.Server.Service.Implementation.Customer;
 using Selroro.Server.Service.Model.Customer;
-using Selroro.Server.Service.Model.Marketing.Newsletter;
-using Selroro.Server.Service.Model.Sms;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Domain.Models;
 using Selroro.Server.Utils;
 using System.Collections.Generic;
 using System.Linq;
