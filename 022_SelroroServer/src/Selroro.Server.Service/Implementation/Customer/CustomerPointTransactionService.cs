@@ -11,6 +11,7 @@ using Selroro.Server.Utils;
 
 namespace Selroro.Server.Service.Implementation.Customer
 {
+    using Invoice = Selroro.Server.Domain.Entities.Invoice;
     public class CustomerPointTransactionService
     {
        private readonly CustomerPointTransactionRepo    _customerPointTransactionRepo;

@@ -7,6 +7,7 @@ using System.Linq;
 
 namespace Selroro.Server.Service.Implementation.Voucher
 {
+    using Invoice = Selroro.Server.Domain.Entities.Invoice;
     public partial class VoucherItemizedService
     {
         readonly VoucherItemizedRepo _voucherItemizedRepo;

@@ -8,6 +8,7 @@ using System.Linq;
 
 namespace Selroro.Server.Service.Implementation.Coupon
 {
+    using Invoice = Selroro.Server.Domain.Entities.Invoice;
     public class CouponSpendItemizedService
     {
 		private readonly CouponSpendItemizedRepo _couponSpendItemizedRepo;

@@ -23,6 +23,7 @@ using Selroro.Storage;
 using Selroro.Storage.Model;
 
 namespace Selroro.Server.Service.Implementation.Product.Item;
+using Invoice = Selroro.Server.Domain.Entities.Invoice;
 
 public class ItemService
 {

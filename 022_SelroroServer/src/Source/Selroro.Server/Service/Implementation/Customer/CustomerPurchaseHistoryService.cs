@@ -4,6 +4,7 @@ using Selroro.Server.Domain.Types;
 using Selroro.Server.Persistence.Implementation;
 
 namespace Selroro.Server.Service.Implementation.Customer;
+using Invoice = Selroro.Server.Domain.Entities.Invoice;
 
 public class CustomerPurchaseHistoryService
 {

@@ -3,6 +3,7 @@ using Selroro.Server.Domain.Models;
 using Selroro.Server.Persistence.Implementation;
 
 namespace Selroro.Server.Service.Implementation.Customer;
+using Invoice = Selroro.Server.Domain.Entities.Invoice;
 
 public partial class CustomerSpendHistoryService
 {

@@ -9,6 +9,7 @@ using Selroro.Server.Utils;
 using Sentry;
 
 namespace Selroro.Server.Service.Implementation.Customer;
+using Invoice = Selroro.Server.Domain.Entities.Invoice;
 
 public class IdentityService
 {

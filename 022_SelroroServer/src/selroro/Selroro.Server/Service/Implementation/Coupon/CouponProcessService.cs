@@ -9,6 +9,7 @@ using Selroro.Server.Service.Implementation.User;
 
 namespace Selroro.Server.Service.Implementation.Coupon
 {
+    using Invoice = Selroro.Server.Domain.Entities.Invoice;
     public class CouponProcessService
     {
         private readonly CouponService _couponService;

@@ -4,6 +4,7 @@ using Selroro.Server.Domain.Entities;
  using Selroro.Server.Persistence.Implementation;
  
  namespace Selroro.Server.Service.Implementation.Payment;
+using Invoice = Selroro.Server.Domain.Entities.Invoice;
  
  public partial class PaymentService
  {

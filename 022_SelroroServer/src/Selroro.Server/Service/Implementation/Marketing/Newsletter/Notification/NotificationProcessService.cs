@@ -9,6 +9,7 @@ using System.Collections.Generic;
  using Selroro.Server.Utils;
  
  namespace Selroro.Server.Service.Implementation.Marketing.Newsletter.Notification;
+using Invoice = Selroro.Server.Domain.Entities.Invoice;
  
  public class NotificationProcessService
  {

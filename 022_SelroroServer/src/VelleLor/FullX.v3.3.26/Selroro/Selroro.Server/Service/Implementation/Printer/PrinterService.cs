@@ -16,6 +16,7 @@ using Sentry;
 
 namespace Selroro.Server.Service.Implementation.Printer
 {
+    using Invoice = Selroro.Server.Domain.Entities.Invoice;
   public class PrinterService
   {
     private readonly PrinterRepo _printerRepo;
