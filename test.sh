@@ -51,8 +51,10 @@ if [ -z "${DISPLAY:-}" ]; then
   export DISPLAY=:99
 fi
 
+# Build every project (dotnet test alone builds only what the tests reference), then run the tests.
+dotnet build Backend.sln -v q -clp:NoSummary || { echo "the build failed" >&2; echo "0 passed, 1 failed"; exit 1; }
 log=$(mktemp)
-dotnet test Backend.sln 2>&1 | tee "$log"
+dotnet test Backend.sln --no-build 2>&1 | tee "$log"
 status=${PIPESTATUS[0]}
 
 passed=$(grep -oE 'Passed: +[0-9]+' "$log" | awk '{s+=$2} END {print s+0}')

@@ -30,7 +30,7 @@ namespace Selroro.Server.Controllers
         {
             var licensing = Licensing.Read();
             if (licensing.id == 0)
-                return new Device() { error = ErrorHelper.Select(ErrorCode.CannotFetchLicense)};
+                return new Device() { error = ErrorHelper.Select(ErrorCode.LICENSE_NOT_FOUND)};
             return _deviceService.Create(device);
         }
 
@@ -41,7 +41,7 @@ namespace Selroro.Server.Controllers
         {
             var licensing = Licensing.Read();
             if (licensing.id == 0)
-                return new Device() { error = ErrorHelper.Select(ErrorCode.CannotFetchLicense) };
+                return new Device() { error = ErrorHelper.Select(ErrorCode.LICENSE_NOT_FOUND) };
             return _deviceService.Update(device);
         }
 
@@ -60,7 +60,7 @@ namespace Selroro.Server.Controllers
         {
             var licensing = Licensing.Read();
             if (licensing.id == 0)
-                return new Device() { error = ErrorHelper.Select(ErrorCode.CannotFetchLicense) };
+                return new Device() { error = ErrorHelper.Select(ErrorCode.LICENSE_NOT_FOUND) };
             return _deviceService.Read(uid);
         }
 
@@ -71,7 +71,7 @@ namespace Selroro.Server.Controllers
         {
             var licensing = Licensing.Read();
             if (licensing.id == 0)
-                return new Device() { error = ErrorHelper.Select(ErrorCode.CannotFetchLicense) };
+                return new Device() { error = ErrorHelper.Select(ErrorCode.LICENSE_NOT_FOUND) };
             return _deviceService.Delete(uid);
         }
 
@@ -85,7 +85,7 @@ namespace Selroro.Server.Controllers
             var licensing = Licensing.Read();
             if (licensing.id == 0)
             {
-                res.error = ErrorHelper.Select(ErrorCode.CannotFetchLicense);
+                res.error = ErrorHelper.Select(ErrorCode.LICENSE_NOT_FOUND);
                 return Ok(res);
             }
 

@@ -59,6 +59,8 @@ namespace Selroro.Interfaces
 
         //Adding for Customer changes
         UPDATE_CUSTOMER                 = 8001,
+        UPDATE_PAYMENT_METHOD           = 8002,
+        Balance_Validation_OTP_Customer = 8003,
         REGISTRY_VERSION_WITHOUT_DOWNLOAD = 9000,
         REGISTRY_VERSION_WITH_DOWNLOAD = 9001
 

@@ -8,6 +8,19 @@ namespace Selroro.Interfaces
     {
 
 
+        // Server
+        Cart_Empty                          = 220,
+        Customer_Already_Set                = 221,
+        Table_Occupied_201                  = 222,
+        TABLE_IN_USE_350                    = 223,
+        Invoice_Action_Deleted_303          = 302,
+        Invoice_Action_Not_Found            = 303,
+        Reservation_Post_Not_found_305      = 305,
+        FailedToDelete                      = 310,
+        FileOrDirectoryAlreadyExist         = 311,
+        FileOrDirectoryNotExist             = 312,
+        QRcode_Order_Sync_Failed            = 903,
+
         // Root level
         INTERNET_NOT_AVAILABLE              = 100,
         UNAUTHORIZED_ACCESS                 = 101,

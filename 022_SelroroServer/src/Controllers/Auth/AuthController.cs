@@ -26,7 +26,7 @@ public class AuthController (LicenseAuthService licenseAuthService, CustomerRepo
             
             if(!phoneExists)
             {
-                req.error = ErrorCode.PHONE_NOT_FOUND.Select();
+                req.error = ErrorCode.ACCOUNT_DOES_NOT_EXIST.Select();
                 return req;
             }    
         }
@@ -39,7 +39,7 @@ public class AuthController (LicenseAuthService licenseAuthService, CustomerRepo
             
             if(phoneExists)
             {
-                req.error = ErrorCode.PHONE_ALREADY_HAVE.Select();
+                req.error = ErrorCode.ACCOUNT_EXIST.Select();
                 return req;
             }    
         }

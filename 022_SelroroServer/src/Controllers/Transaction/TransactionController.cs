@@ -31,7 +31,7 @@ public class TransactionController : AuthBaseController
     {
         switch (trans.action)
         {
-            case ActionCode.UpdateTag:
+            case ActionCode.TRANSACTION_INVOICE_TAG_UPDATE:
                 return _invoiceService.UpdateTag(trans);
         }
 

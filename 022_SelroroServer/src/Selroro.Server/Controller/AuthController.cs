@@ -30,7 +30,7 @@ namespace Selroro.Server.Controller
         {
             if (!_customerRepo.Exist(x => !x.is_delete && x.phone_country_code == auth.phone_country_code && x.phone_no == auth.phone_no))
             {
-                auth.error = ErrorHelper.Select(Interfaces.ErrorCode.auth_user_not_exist);
+                auth.error = ErrorHelper.Select(Interfaces.ErrorCode.ACCOUNT_DOES_NOT_EXIST);
                 return auth;
             }
 

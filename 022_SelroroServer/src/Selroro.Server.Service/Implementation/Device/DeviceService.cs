@@ -30,7 +30,7 @@ namespace Selroro.Server.Service.Implementation.Device
             if (Exist(m.uid))
             {
                 m = Read(m.uid);
-                m.error = ErrorHelper.Select(ErrorCode.Given_device_already_exists);
+                m.error = ErrorHelper.Select(ErrorCode.DEVICE_EXIST);
                 return m;
             }
 
@@ -56,7 +56,7 @@ namespace Selroro.Server.Service.Implementation.Device
             }
 
 
-            m.error = ErrorHelper.Select(ErrorCode.Give_device_id_not_found_in_db);
+            m.error = ErrorHelper.Select(ErrorCode.DEVICE_NOT_EXIST);
             return m;
 
         }
@@ -71,7 +71,7 @@ namespace Selroro.Server.Service.Implementation.Device
                 Get(true, true, true);
                 return result;
             }
-            result.error = ErrorHelper.Select(ErrorCode.Give_device_id_not_found_in_db);
+            result.error = ErrorHelper.Select(ErrorCode.DEVICE_NOT_EXIST);
             return result;
         }
 
@@ -92,14 +92,14 @@ namespace Selroro.Server.Service.Implementation.Device
                 else
                 {
                     result = Get(quota: false).device.FirstOrDefault(x => x.id == id);
-                    result.error = ErrorHelper.Select(ErrorCode.Device_quota_exceeded);
+                    result.error = ErrorHelper.Select(ErrorCode.DEVICE_LICENSE_QUOTA_EXCEEDED);
                 }
 
                 return result;
             }
             return new Domain.Entities.Device
             {
-                error = ErrorHelper.Select(ErrorCode.Give_device_id_not_found_in_db)
+                error = ErrorHelper.Select(ErrorCode.DEVICE_NOT_EXIST)
             };
         }
 
@@ -120,14 +120,14 @@ namespace Selroro.Server.Service.Implementation.Device
                 else
                 {
                     result = Get(quota: false).device.FirstOrDefault(x => x.uid == uid);
-                    result.error = ErrorHelper.Select(ErrorCode.Device_quota_exceeded);
+                    result.error = ErrorHelper.Select(ErrorCode.DEVICE_LICENSE_QUOTA_EXCEEDED);
                 }
 
                 return result;
             }
             return new Domain.Entities.Device
             {
-                error = ErrorHelper.Select(ErrorCode.Give_device_id_not_found_in_db)
+                error = ErrorHelper.Select(ErrorCode.DEVICE_NOT_EXIST)
             };
         }
 
@@ -136,14 +136,14 @@ namespace Selroro.Server.Service.Implementation.Device
         {
             if (String.IsNullOrEmpty(m.uid))
             {
-                m.error = ErrorHelper.Select(ErrorCode.Given_device_uid_is_Zero_length);
+                m.error = ErrorHelper.Select(ErrorCode.DEVICE_UID_NOT_AVAILABLE);
                 return false;
             }
 
             int create_counter = create ? 1 : 0;
             if (GetAvailableQuotaByDeviceType(m.type) < create_counter)
             {
-                m.error = ErrorHelper.Select(ErrorCode.Device_quota_exceeded);
+                m.error = ErrorHelper.Select(ErrorCode.DEVICE_LICENSE_QUOTA_EXCEEDED);
                 return false;
             }
 
@@ -228,7 +228,7 @@ namespace Selroro.Server.Service.Implementation.Device
         {
             List<Domain.Entities.Device> result = new List<Domain.Entities.Device>();
 
-            foreach (Interfaces.SystemCode type in Enum.GetValues(typeof(Interfaces.SystemCode)))
+            foreach (Interfaces.SystemCode type in System.Enum.GetValues(typeof(Interfaces.SystemCode)))
             {
                 List<Domain.Entities.Device> dev_lst_by_type = new List<Domain.Entities.Device>();
                 dev_lst_by_type = list.Where(x => x.type == type).Take(Licensing.GetDeviceQuota(type)).ToList();

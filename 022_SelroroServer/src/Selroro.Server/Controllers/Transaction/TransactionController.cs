@@ -17,7 +17,7 @@ namespace Selroro.Server.Controller
         {
             switch (trans.action)
             {
-                case ActionCode.TRANSACTION_TAG_UPDATE:
+                case ActionCode.TRANSACTION_INVOICE_TAG_UPDATE:
                     return _ser.UpdateTag(trans);
             }
             return trans;

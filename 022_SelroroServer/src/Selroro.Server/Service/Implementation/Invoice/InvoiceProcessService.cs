@@ -508,7 +508,7 @@ namespace Selroro.Server.Service.Implementation.Invoice
                     return invoice;
                 }
             }
-            invoice.error = ErrorHelper.Select(ErrorCode.TABLE_SWITCH_FAIL_350);
+            invoice.error = ErrorHelper.Select(ErrorCode.INVOICE_TABLE_SWITCH_FAILED);
             return invoice;
         }
 
@@ -604,7 +604,7 @@ namespace Selroro.Server.Service.Implementation.Invoice
                 invoice = qRcodeOrder.invoice_cache;
                 return invoice;
             }
-            invoice.error = ErrorHelper.Select(ErrorCode.QRcode_Order_Push_Draft_Not_Found);
+            invoice.error = ErrorHelper.Select(ErrorCode.QR_CACHE_INVOICE_NOT_FOUND_IN_DB);
             return invoice;
         }
 
@@ -712,7 +712,7 @@ namespace Selroro.Server.Service.Implementation.Invoice
                     return true;
                 invoice.action = Action.InvoiceAction.Merge;
                 invoice = this.Process(invoice);
-                invoice.error = ErrorHelper.Select(ErrorCode.Invoice_Action_Timestamp_202);
+                invoice.error = ErrorHelper.Select(ErrorCode.INVOICE_OUTDATED);
                 return false;
             }
             var isInvoiceExist = _invoiceService.Exist(invoice.id, true);
@@ -744,7 +744,7 @@ namespace Selroro.Server.Service.Implementation.Invoice
                             {
                                 invoice.action = Action.InvoiceAction.Merge;
                                 invoice = this.Process(invoice);
-                                invoice.error = ErrorHelper.Select(ErrorCode.Invoice_Action_Timestamp_202);
+                                invoice.error = ErrorHelper.Select(ErrorCode.INVOICE_OUTDATED);
                                 return false;
                             }
                         }
@@ -775,7 +775,7 @@ namespace Selroro.Server.Service.Implementation.Invoice
                     {
                         invoice.action = Action.InvoiceAction.Merge;
                         invoice = this.Process(invoice);
-                        invoice.error = ErrorHelper.Select(ErrorCode.Invoice_Action_Timestamp_202);
+                        invoice.error = ErrorHelper.Select(ErrorCode.INVOICE_OUTDATED);
                         return false;
                     }
                 }

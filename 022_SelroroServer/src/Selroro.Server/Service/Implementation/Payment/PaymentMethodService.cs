@@ -243,14 +243,14 @@ public class PaymentMethodService
     {
         switch (m.action)
         {
-            case ActionCode.UPDATE:
+            case ActionCode.COMMON_UPDATE:
                 return UpdateOnly(m);
             case ActionCode.UPDATE_PAYMENT_METHOD:
                 Sync();
                 return new PaymentMethodModel();
             default:
                 var e = new PaymentMethodModel();
-                e.error = ErrorHelper.Select(ErrorCode.InvalidAction);
+                e.error = ErrorHelper.Select(ErrorCode.ILLEGAL_ACTION);
                 return e;
         }
     }

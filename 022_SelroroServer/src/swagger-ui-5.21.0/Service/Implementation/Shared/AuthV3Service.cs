@@ -25,7 +25,7 @@ namespace Selroro.Server.Controller
                 && auth.phone_no == x.phone_no
             ))
             {
-                auth.error = ErrorHelper.Select(ErrorCode.CustomerNotFound);
+                auth.error = ErrorHelper.Select(ErrorCode.ACCOUNT_DOES_NOT_EXIST);
 
                 return auth;
             }

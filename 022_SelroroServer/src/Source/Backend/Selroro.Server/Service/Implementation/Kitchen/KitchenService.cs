@@ -121,7 +121,7 @@ namespace Selroro.Server.Service.Implementation.Kitchen
                 HubManager.Context.Clients.All.SendAsync("Kitchen", invoices).GetAwaiter().GetResult();
             }
 
-            if (AppDb.config.kds_print_slip_upon_completed && itemized_list[0].action == ActionCode.KitchenCompleted && invoice_line.invoice_id != 0)
+            if (AppDb.config.kds_print_slip_upon_completed && itemized_list[0].action == ActionCode.KITCHEN_ITEM_TO_COMPLETED && invoice_line.invoice_id != 0)
             {
                 var item = itemized_list[0];
                 var invoice = _invoiceService.Read(invoice_line.invoice_id);
@@ -205,13 +205,13 @@ namespace Selroro.Server.Service.Implementation.Kitchen
         {
             switch (itemized.action)
             {
-                case ActionCode.KitchenNew:
+                case ActionCode.KITCHEN_ITEM_TO_NEW_ORDER:
                     return ToNewOrder(itemized);
 
-                case ActionCode.KitchenPrepared:
+                case ActionCode.KITCHEN_ITEM_TO_PREPARED:
                     return ToPrepared(itemized);
 
-                case ActionCode.KitchenCompleted:
+                case ActionCode.KITCHEN_ITEM_TO_COMPLETED:
                     return ToCompleted(itemized);
 
                 default:
@@ -223,8 +223,8 @@ namespace Selroro.Server.Service.Implementation.Kitchen
         {
             if (_invoiceItemizedRepo.Exist(x => x.guid == itemized.guid))
             {
-                _invoiceItemizedRepo.UpdateStatus(KitchenItemStatus.New, itemized.guid);
-                itemized.status = KitchenItemStatus.New;
+                _invoiceItemizedRepo.UpdateStatus(KitchenItemStatus.NEW_ORDER, itemized.guid);
+                itemized.status = KitchenItemStatus.NEW_ORDER;
                 var invoiceItemizedModel = new InvoiceItemizedModel
                 {
                     guid = itemized.guid
@@ -234,9 +234,9 @@ namespace Selroro.Server.Service.Implementation.Kitchen
 
             if (_invoiceComboItemizedRepo.Exist(x => x.guid == itemized.guid))
             {
-                _invoiceComboItemizedRepo.UpdateStatus(KitchenItemStatus.New, itemized.guid);
+                _invoiceComboItemizedRepo.UpdateStatus(KitchenItemStatus.NEW_ORDER, itemized.guid);
 
-                itemized.status = KitchenItemStatus.New;
+                itemized.status = KitchenItemStatus.NEW_ORDER;
                 var invoiceComboItemizedModel = new InvoiceComboItemizedModel
                 {
                     guid = itemized.guid
@@ -251,8 +251,8 @@ namespace Selroro.Server.Service.Implementation.Kitchen
         {
             if (_invoiceItemizedRepo.Exist(x => x.guid == itemized.guid))
             {
-                _invoiceItemizedRepo.UpdateStatus(KitchenItemStatus.Prepared, itemized.guid);
-                itemized.status = KitchenItemStatus.Prepared;
+                _invoiceItemizedRepo.UpdateStatus(KitchenItemStatus.PREPARED, itemized.guid);
+                itemized.status = KitchenItemStatus.PREPARED;
 
                 var invoiceItemizedModel = new InvoiceItemizedModel
                 {
@@ -263,8 +263,8 @@ namespace Selroro.Server.Service.Implementation.Kitchen
 
             if (_invoiceComboItemizedRepo.Exist(x => x.guid == itemized.guid))
             {
-                _invoiceComboItemizedRepo.UpdateStatus(KitchenItemStatus.Prepared, itemized.guid);
-                itemized.status = KitchenItemStatus.Prepared;
+                _invoiceComboItemizedRepo.UpdateStatus(KitchenItemStatus.PREPARED, itemized.guid);
+                itemized.status = KitchenItemStatus.PREPARED;
                 var invoiceComboItemizedModel = new InvoiceComboItemizedModel
                 {
                     guid = itemized.guid
@@ -280,8 +280,8 @@ namespace Selroro.Server.Service.Implementation.Kitchen
         {
             if (_invoiceItemizedRepo.Exist(x => x.guid == itemized.guid))
             {
-                _invoiceItemizedRepo.UpdateStatus(KitchenItemStatus.Completed, itemized.guid);
-                itemized.status = KitchenItemStatus.Completed;
+                _invoiceItemizedRepo.UpdateStatus(KitchenItemStatus.COMPLETED, itemized.guid);
+                itemized.status = KitchenItemStatus.COMPLETED;
 
                 var invoiceItemizedModel = new InvoiceItemizedModel
                 {
@@ -292,8 +292,8 @@ namespace Selroro.Server.Service.Implementation.Kitchen
 
             if (_invoiceComboItemizedRepo.Exist(x => x.guid == itemized.guid))
             {
-                _invoiceComboItemizedRepo.UpdateStatus(KitchenItemStatus.Completed, itemized.guid);
-                itemized.status = KitchenItemStatus.Completed;
+                _invoiceComboItemizedRepo.UpdateStatus(KitchenItemStatus.COMPLETED, itemized.guid);
+                itemized.status = KitchenItemStatus.COMPLETED;
                 var invoiceComboItemizedModel = new InvoiceComboItemizedModel
                 {
                     guid = itemized.guid
@@ -706,7 +706,7 @@ namespace Selroro.Server.Service.Implementation.Kitchen
                                     unit_price = combo.combo_item.item.price,
                                     created_at = DateTime.Now,
                                     updated_at = DateTime.Now,
-                                    status = KitchenItemStatus.New
+                                    status = KitchenItemStatus.NEW_ORDER
                                 };
 
                                 buffer.Add((il, iv, il.item));
