@@ -73,7 +73,7 @@ namespace Stubs.Fiserv
                     if (Acknowledge)
                     {
                         await SendAsync(stream, new JsonObject { ["responseCode"] = 0, ["status"] = "received", ["message"] = "Present card" }.ToJsonString());
-                        await Task.Delay(250);
+                        await Task.Delay(2000);
                     }
                     JsonObject answer;
                     lock (_transactions) answer = Answer(request);
