@@ -72,7 +72,7 @@ namespace Selroro.Tests.Fiserv
                 var stream = client.GetStream();
                 await new StreamReader(stream).ReadLineAsync();
                 await stream.WriteAsync(Encoding.UTF8.GetBytes("{\"responseCode\":0}\n"));
-                await Task.Delay(250);
+                await Task.Delay(2000);
                 await stream.WriteAsync(Encoding.UTF8.GetBytes("{\"txnStatus\":{\"respCode\":0},\"txnDetails\":{\"cardNo\":\"0119\",\"invoiceNo\":\"000001\"},\"checksum\":\"00\"}\n"));
             });
             var fiserv = new FiservPaymentService("000000000000123", "10000001");
