@@ -39,6 +39,12 @@ start_mariadb || { echo "MariaDB did not start" >&2; echo "0 passed, 1 failed"; 
 
 export SELRORO_TEST_DB="${SELRORO_TEST_DB:-Server=127.0.0.1;Port=3306;User ID=selroro;Password=selroro;Database=selroro_test}"
 
+# libgdiplus: System.Drawing (images, thumbnails, slips) on Linux.
+if ! dpkg -s libgdiplus >/dev/null 2>&1; then
+  apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq libgdiplus >/dev/null \
+    || { echo "libgdiplus did not install" >&2; echo "0 passed, 1 failed"; exit 1; }
+fi
+
 # Mono runs the Studio's .NET Framework programs and their tests (dotnet test starts net48 test hosts
 # under mono; the peer service test starts 018's peer.exe under it);
 # WinForms needs an X display: Xvfb on :99 where none is set.

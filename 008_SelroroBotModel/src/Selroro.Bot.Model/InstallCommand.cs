@@ -1,4 +1,5 @@
 using System;
+using Selroro.Repo;
 
 namespace Selroro.Bot.Model
 {

@@ -1,5 +1,5 @@
 using System;
-using Selroro.Enum;
+using Selroro.Interfaces;
 using Limilabs.FTP.Client;
 
 namespace Selroro.Repo

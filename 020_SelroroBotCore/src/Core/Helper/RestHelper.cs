@@ -23,7 +23,7 @@ namespace Selroro.Bot.Core.Helper
                 var response = (conn.url + uri)
                     .WithTimeout(50)                            
                     .WithBasicAuth(conn.auth_account, conn.auth_password)
-                    .GetAsync(CancellationToken.None, HttpCompletionOption.ResponseContentRead).GetAwaiter().GetResult();
+                    .GetAsync(CancellationToken.None, HttpCompletionOption.ResponseContentRead).GetAwaiter().GetResult().ResponseMessage;
                 
                 if (response.StatusCode == HttpStatusCode.OK)
                     return response.Content.ReadAsStringAsync().Result;
@@ -50,7 +50,7 @@ namespace Selroro.Bot.Core.Helper
                               .WithTimeout(50)
                               .WithBasicAuth(conn.auth_account, conn.auth_password)
                               .PostAsync(new StringContent(JObject.FromObject(data).ToString(), Encoding.UTF8, "application/json"),
-                              CancellationToken.None, HttpCompletionOption.ResponseContentRead).GetAwaiter().GetResult();
+                              CancellationToken.None, HttpCompletionOption.ResponseContentRead).GetAwaiter().GetResult().ResponseMessage;
                 if (response.StatusCode == HttpStatusCode.OK)
                     return response.Content.ReadAsStringAsync().Result;
                 else
@@ -75,7 +75,7 @@ namespace Selroro.Bot.Core.Helper
                 var request = url.WithBasicAuth(conn.auth_account, conn.auth_password).WithTimeout(5);
 
                 var httpContent = new StringContent(JObject.FromObject(data).ToString(), Encoding.UTF8, "application/json");
-                var response = request.PutAsync(httpContent, CancellationToken.None, HttpCompletionOption.ResponseContentRead).GetAwaiter().GetResult();
+                var response = request.PutAsync(httpContent, CancellationToken.None, HttpCompletionOption.ResponseContentRead).GetAwaiter().GetResult().ResponseMessage;
 
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
@@ -96,7 +96,7 @@ namespace Selroro.Bot.Core.Helper
                 var res = (s.url + "/14658249361254")
                     .WithTimeout(5)
                     .WithBasicAuth(s.auth_account, s.auth_password)
-                    .GetAsync(CancellationToken.None, HttpCompletionOption.ResponseContentRead).GetAwaiter().GetResult();
+                    .GetAsync(CancellationToken.None, HttpCompletionOption.ResponseContentRead).GetAwaiter().GetResult().ResponseMessage;
 
                 if (res.StatusCode == HttpStatusCode.OK)
                     return true;

@@ -1,6 +1,6 @@
 using System.Collections.Concurrent;
 using Selroro.Server.Controller.Abstract;
-using Selroro.Server.Service.Model.Device;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller {
     public class AuditController : BaseController

@@ -5,7 +5,7 @@ using System.Web.Http;
 using System.Web.Mvc;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Global;
-using Selroro.Server.Service.Enum.Request;
+using Selroro.Server.Domain.Enum.Request;
 using Selroro.Server.Service.Enum.Y;
 using Selroro.Server.Service.Implementation.Setting;
 using Selroro.Server.Service.Model.Config;

@@ -1,6 +1,6 @@
 using System.Web.Http;
 using Selroro.Server.Controller.Abstract;
-using Selroro.Server.Service.Enum.Request.Abstract;
+using Selroro.Server.Domain.Enum.Request.Abstract;
 using Selroro.Server.Service.Implementation.Sale;
 using Selroro.Server.Service.Model.Sale;
 

@@ -1,7 +1,7 @@
 using System.Web.Http;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Service.Implementation;
-using Selroro.Server.Service.Model;
+using Selroro.Server.Domain.Models;
 
 namespace Selroro.Server.Controller
 {

@@ -1,6 +1,6 @@
 using System;
 using Selroro.Enum;
-using Selroro.Server.Persistence.Entity.Abstract;
+using Selroro.Server.Domain.Abstract;
 using Selroro.Server.Service.Model.Type;
 using ServiceStack.DataAnnotations;
 using Selroro.Interfaces;

@@ -1,5 +1,5 @@
 using System;
-using Selroro.Server.Persistence.Entity.Abstract;
+using Selroro.Server.Domain.Abstract;
 using ServiceStack.DataAnnotations;
 
 namespace Selroro.Server.Persistence.Entity.Rule

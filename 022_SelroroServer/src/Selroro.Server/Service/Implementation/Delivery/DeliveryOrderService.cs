@@ -1,11 +1,11 @@
 using Newtonsoft.Json;
 using Selroro.Server.Cache;
-using Selroro.Server.Helper;
+using Selroro.Bot.Core.Helper;
 using Selroro.Server.Persistence.Entity.Delivery;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Service.Enum.Response;
 using Selroro.Server.Service.Implementation.Invoice;
-using Selroro.Server.Service.Model.Connection;
+using Selroro.Server.Domain.Models;
 using Selroro.Server.Service.Model.Customer;
 using Selroro.Server.Service.Model.Delivery;
 using Selroro.Server.Service.Model.Invoice;

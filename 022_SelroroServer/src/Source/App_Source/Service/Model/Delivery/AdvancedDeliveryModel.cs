@@ -1,4 +1,4 @@
-using Selroro.Server.Service.Model.Chart;
+using Selroro.Server.Domain.Models;
 using System.Collections.Generic;
 
 namespace Selroro.Server.Service.Model.Delivery
