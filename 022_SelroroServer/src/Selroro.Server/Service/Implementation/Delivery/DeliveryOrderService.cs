@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using Selroro.Server.Cache;
-using Selroro.Server.Helper;
+using Selroro.Bot.Core.Helper;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Domain.Enum.Response;
