@@ -39,6 +39,25 @@ start_mariadb || { echo "MariaDB did not start" >&2; echo "0 passed, 1 failed"; 
 
 export SELRORO_TEST_DB="${SELRORO_TEST_DB:-Server=127.0.0.1;Port=3306;User ID=selroro;Password=selroro;Database=selroro_test}"
 
+# Redis on 127.0.0.1:6379 with a directory of its own, for the server's pub/sub (RedisClientFactory reads
+# ConnectionStrings__redis).
+start_redis() {
+  if ! command -v redis-server >/dev/null; then
+    apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq redis-server >/dev/null || return 1
+  fi
+  if [ "$(redis-cli -h 127.0.0.1 -p 6379 ping 2>/dev/null)" != "PONG" ]; then
+    mkdir -p "$services/redis"
+    redis-server --bind 127.0.0.1 --port 6379 --dir "$services/redis" --save "" --daemonize yes \
+      --pidfile "$services/redis.pid" --logfile "$services/redis.log" || return 1
+    for _ in $(seq 30); do
+      [ "$(redis-cli -h 127.0.0.1 -p 6379 ping 2>/dev/null)" = "PONG" ] && break
+      sleep 1
+    done
+  fi
+}
+start_redis || { echo "Redis did not start" >&2; echo "0 passed, 1 failed"; exit 1; }
+export ConnectionStrings__redis="${ConnectionStrings__redis:-127.0.0.1:6379}"
+
 # Mono runs the Studio's .NET Framework programs and their tests (dotnet test starts net48 test hosts
 # under mono; the peer service test starts 018's peer.exe under it);
 # WinForms needs an X display: Xvfb on :99 where none is set.

@@ -36,7 +36,7 @@ public class NoteService
         var rtn = new NoteModels();
         var note_lst = new List<NoteModel>();
 
-        foreach (int type in Enum.GetValues(typeof(NoteType)))
+        foreach (int type in System.Enum.GetValues(typeof(NoteType)))
         {
             if (type == (int)NoteType.QUANTITY)
             {
