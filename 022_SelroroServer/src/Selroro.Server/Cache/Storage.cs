@@ -19,7 +19,7 @@ namespace Selroro.Server.Cache
 
         public static List<DeviceModel> list_device = new List<DeviceModel>();
         public static string path_root = "";
-        public static ConfigModel config = null;
+        public static ConfigModel config { get => Infrastructure.AppDb.config; set => Infrastructure.AppDb.config = value; }
         public static bool isx64 = true;
         public static Bitmap logo = null;
         public static byte[] cash_drawer_code = null;
