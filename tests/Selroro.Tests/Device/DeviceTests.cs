@@ -9,7 +9,6 @@ using Selroro.Interfaces;
 using Selroro.Server.Attribute;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Service.Implementation.Device;
-using Selroro.Server.Service.Implementation.License;
 using Xunit;
 
 namespace Selroro.Tests.Device
@@ -20,12 +19,6 @@ namespace Selroro.Tests.Device
     {
         private readonly DeviceRepo _repo = new DeviceRepo();
         private readonly DeviceService _service = new DeviceService(new DeviceRepo(), new MemoryCache(new MemoryCacheOptions()));
-
-        public DeviceTests()
-        {
-            File.Delete(LicenseStore.Path);
-            Licensing.Read(true);
-        }
 
         [Fact]
         public void Registering_a_device_past_the_quota_is_refused_and_nothing_is_saved()
