@@ -1,7 +1,6 @@
 using Selroro.Server.Controllers.Abstract;
 using Microsoft.AspNetCore.Mvc;
 using Selroro.Server.Domain.Models;
-using Selroro.Server.Service.Implementation.Inventory;
 
 namespace Selroro.Server.Controllers
 {

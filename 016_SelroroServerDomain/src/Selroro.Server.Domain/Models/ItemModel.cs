@@ -26,6 +26,8 @@ namespace Selroro.Server.Domain.Models
         [Ignore]
         public PackageModel package { get; set; }
         [Ignore]
+        public ComboModel combo { get; set; }
+        [Ignore]
         public UserModel[] user { get; set; }
         [Ignore]
         public string image_path { get; set; }

@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Selroro.Interfaces;
 using Selroro.Server.Controllers.Abstract;
-using Selroro.Server.Domain.Converter;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Enum;
 using Selroro.Server.Domain.Enum.Request;
@@ -16,10 +15,8 @@ using Selroro.Server.Domain.Types;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Service.Implementation.Product.Category;
 using Selroro.Server.Service.Implementation.Product.Item;
-using Selroro.Server.Service.Implementation.TemporaryFile;
 using Selroro.Server.Socket;
 using Selroro.Server.Utils;
-using Selroro.Server.ViewModels.Response.Item;
 
 namespace Selroro.Server.Controllers;
 
@@ -140,13 +137,13 @@ public class ItemController : AuthBaseController
             System.IO.File.WriteAllBytes(path, System.Convert.FromBase64String(req.base64));
             var bytes = new ThumbnailCreator().CreateThumbnailBytes(150,path, Format.Png);
             System.IO.File.WriteAllBytes(thumbnail_path, bytes);
-            _itemService.Get(forceDownload: true, true);
+            _itemService.Get(true, true);
             
             if (int.TryParse(req.name, out int item_id))
             {
                 var item = _itemService.Read(item_id);
                 _itemService.UploadImageToCdn(item);
-                _itemService.Get(forceDownload: true, true);
+                _itemService.Get(true, true);
                 HubManager.PushItem(_categoryService,_itemService);
             }
             
@@ -277,7 +274,7 @@ public class ItemController : AuthBaseController
         {
             _itemRepo.UpdateOnly(() => new ItemEntity { stock = 0 } , where: x => x.id == m.id);
         }
-        var new_data = _itemService.Get(forceDownload: false,forceCalibrate:true);
+        var new_data = _itemService.Get(false, true);
     }
     
     private void IncrementItemStockBy(ItemModel m, int stockQuantity)
@@ -287,6 +284,6 @@ public class ItemController : AuthBaseController
         {
             _itemRepo.Update(nameof(ItemEntity.stock),m.id, (decimal)stockQuantity);
         }
-        var new_data = _itemService.Get(forceDownload: false,forceCalibrate:true);
+        var new_data = _itemService.Get(false, true);
     }
 }

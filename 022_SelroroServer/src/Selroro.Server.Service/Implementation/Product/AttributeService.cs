@@ -16,7 +16,7 @@ public class AttributeService
         if(list_item==null)return;
         if(list_attribute==null)return;
 
-        foreach (Domain.Models.ItemModel item in list_item.Where(x=>x.type== Domain.Types.ItemType.VARIANT) )
+        foreach (Domain.Models.ItemModel item in list_item.Where(x=>x.type== Domain.Types.ItemType.PARENT) )
         {
             List<Domain.Models.AttributeModel> list_attributemodel = new List<Domain.Models.AttributeModel>();
             foreach (Domain.Models.VariantDefinitionModel def in item.variant.SelectMany(x=>x.variant_definition) )
