@@ -36,6 +36,8 @@ namespace Selroro.Server.Domain.Models
         [Ignore]
         public decimal rank { get; set; }
         [Ignore]
+        public Repricing repricing { get; set; }
+        [Ignore]
         public List<InvoiceLine> invoice_line_close { get; set; }
         [Ignore]
         public List<InvoiceLine> invoice_line_void { get; set; }

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Mvc;
 using Selroro.Domain.Shared;
 using Selroro.Interfaces;
 using Selroro.Server.Controllers.Abstract;
-using Selroro.Server.Domain.Converter;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Domain.Types;
