@@ -26,6 +26,8 @@ namespace Selroro.Server.Domain.Models
         [Ignore]
         public PackageModel package { get; set; }
         [Ignore]
+        public ComboModel combo { get; set; }
+        [Ignore]
         public UserModel[] user { get; set; }
         [Ignore]
         public string image_path { get; set; }
@@ -33,6 +35,8 @@ namespace Selroro.Server.Domain.Models
         public int restock { get; set; }
         [Ignore]
         public decimal rank { get; set; }
+        [Ignore]
+        public Repricing repricing { get; set; }
         [Ignore]
         public List<InvoiceLine> invoice_line_close { get; set; }
         [Ignore]
