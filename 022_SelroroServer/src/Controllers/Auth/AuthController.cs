@@ -18,7 +18,7 @@ public class AuthController (LicenseAuthService licenseAuthService, CustomerRepo
     [HttpPost]
     public AuthRequest Process(AuthRequest req)
     {
-        if(req.request == AUTH_REQUEST_TYPE.Register)
+        if(req.request == RequestCode.REQUEST_FOR_OTP)
         {
             var phoneExists = _customerRepo.Exist(x => !x.is_delete
                                                      && req.phone_country_code == x.phone_country_code
@@ -26,12 +26,12 @@ public class AuthController (LicenseAuthService licenseAuthService, CustomerRepo
             
             if(!phoneExists)
             {
-                req.error = ErrorCode.ACCOUNT_DOES_NOT_EXIST.Select();
+                req.error = ErrorHelper.Select(ErrorCode.ACCOUNT_DOES_NOT_EXIST);
                 return req;
             }    
         }
         
-         if(req.request == AUTH_REQUEST_TYPE.Invite)
+         if(req.request == RequestCode.REQUEST_OTP_FOR_REGISTRATION)
         {
             var phoneExists = _customerRepo.Exist(x => !x.is_delete
                                                      && req.phone_country_code == x.phone_country_code
@@ -39,7 +39,7 @@ public class AuthController (LicenseAuthService licenseAuthService, CustomerRepo
             
             if(phoneExists)
             {
-                req.error = ErrorCode.ACCOUNT_EXIST.Select();
+                req.error = ErrorHelper.Select(ErrorCode.ACCOUNT_EXIST);
                 return req;
             }    
         }

@@ -5,7 +5,6 @@ using Selroro.Server.Controllers.Abstract;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Enum;
 using Selroro.Server.Domain.Models;
-using Selroro.Server.Interfaces;
 using Selroro.Server.Service.Implementation.Customer;
 
 namespace Selroro.Server.Controllers

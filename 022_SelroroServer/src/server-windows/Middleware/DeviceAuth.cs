@@ -4,11 +4,9 @@ using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Primitives;
-using Selroro.Interfaces.Extensions;
 using Selroro.Server.Infrastructure;
 using Selroro.Server.Service.Implementation.Device;
 using Selroro.Server.Service.Implementation.Security;
-using ServiceStack.Caching;
 
 namespace Selroro.Server.Middleware;
 

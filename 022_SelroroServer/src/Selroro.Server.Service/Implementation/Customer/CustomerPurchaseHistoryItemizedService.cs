@@ -7,11 +7,8 @@ using Selroro.Server.Domain.Abstract;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Persistence.Implementation;
-using Selroro.Server.Persistence.Interfaces;
-using Selroro.Server.Service.Implementation.Product.Group;
 using Selroro.Server.Service.Implementation.Product.Category;
 using Selroro.Server.Service.Implementation.Product.Item;
-using Selroro.Server.Service.Implementation.Product.Modifier;
 using Microsoft.Extensions.Configuration;
 
 namespace Selroro.Server.Service.Implementation.Customer
