@@ -18,7 +18,7 @@ namespace Selroro.Tests.Customer
     [CollectionDefinition("LicenceServer", DisableParallelization = true)]
     public class LicenceServerCollection : ICollectionFixture<TestDatabase> { }
 
-    /// <summary>Customers: the OTP request (AuthController) and points (CustomerPointTransactionService, IdentityService).</summary>
+    /// <summary>Customers: the OTP request (AuthController), points (CustomerPointTransactionService, IdentityService) and package spends.</summary>
     [Collection("LicenceServer")]
     public class CustomerTests
     {
@@ -75,6 +75,38 @@ namespace Selroro.Tests.Customer
             {
                 AppDb.config.marketing.point.conversion_rate = rate;
             }
+        }
+
+        [Fact]
+        public void What_is_left_of_a_package_is_what_was_bought_less_what_invoices_spent()
+        {
+            var spends = new CustomerSpendHistoryService(new CustomerSpendHistoryRepo(), new CustomerSpendHistoryItemizedService(new CustomerSpendIHistoryItemizedRepo()));
+            var purchase = new CustomerPurchaseHistoryModel { customer_id = 5, datetime = DateTime.Now };
+            new CustomerPurchaseHistoryRepo().Save(purchase);
+            purchase.customer_purchase_itemized = new List<CustomerPurchaseHistoryItemizedModel>
+            {
+                new CustomerPurchaseHistoryItemizedModel { customer_purchase_id = purchase.id, item_id = 11, quantity = 5 },
+                new CustomerPurchaseHistoryItemizedModel { customer_purchase_id = purchase.id, item_id = 12, quantity = 1 }
+            };
+            var invoice = new Invoice
+            {
+                id = Random.Shared.Next(1_000_000, int.MaxValue), customer_id = 5,
+                customer_spend = new List<CustomerSpendHistoryItemizedModel>
+                {
+                    new CustomerSpendHistoryItemizedModel { customer_purchase_id = purchase.id, item_id = 11, quantity = 2 }
+                }
+            };
+            decimal[] Left()
+            {
+                spends.Assign(new List<CustomerPurchaseHistoryModel> { purchase });
+                return purchase.customer_purchase_itemized.Select(x => x.available_quantity).ToArray();
+            }
+
+            spends.Process(invoice);
+            Assert.Equal(new[] { 3m, 1m }, Left());
+
+            spends.Void(invoice);
+            Assert.Equal(new[] { 5m, 1m }, Left());
         }
     }
 }
