@@ -8,9 +8,7 @@ using Selroro.Server.Service;
 using Selroro.Server.Service.Implementation.Invoice;
 using Selroro.Server.Service.Implementation.Kitchen;
 using Selroro.Server.Service.Implementation.Layout;
-using Selroro.Server.Service.Implementation.Local;
 using Selroro.Server.Service.Implementation.Payment;
-using Selroro.Server.Service.Implementation.Plu;
 using Selroro.Server.Service.Implementation.Printer;
 using Selroro.Server.Service.Implementation.User;
 
@@ -39,7 +37,7 @@ public class OperationAuthController : AuthBaseController
     [Route("api/Operation/All")]
     public OperationHistoryModels ReadAll()
     {
-        return _operationManager.FindClosedOperations();
+        return _operationManager.FindClosedOperations(false);
     }
 
     [HttpPost]

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Selroro.Server.Controllers.Abstract;
-using Selroro.Server.Domain.Database;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Domain.Types;
 using Selroro.Server.Infrastructure;

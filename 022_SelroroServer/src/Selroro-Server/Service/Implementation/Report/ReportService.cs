@@ -11,15 +11,12 @@ using Selroro.Server.Infrastructure;
 using Selroro.Server.Printing;
 using System.IO;
 using Selroro.Server.Service.Implementation.Automation;
-using Selroro.Server.Service.Implementation.Division;
 using Selroro.Server.Service.Implementation.Email;
-using Selroro.Server.Service.Implementation.History;
 using Selroro.Server.Service.Implementation.Printer;
 using Selroro.Server.Service.Implementation.Sale;
 using Selroro.Server.Service.Implementation.Setting;
 using Selroro.Server.Service.Implementation.User;
 using Console = System.Console;
-using Selroro.Server.Core;
 using Telerik.Reporting;
 using Telerik.Reporting.Processing;
 using ImageFormat = System.Drawing.Imaging.ImageFormat;
@@ -27,7 +24,6 @@ using ImageFormat = System.Drawing.Imaging.ImageFormat;
 using Selroro.Server.Domain.Enum.Request;
 using Selroro.Server.Domain.Enum.Action;
 using Selroro.Server.Persistence.Implementation;
-using Selroro.Server.Service.Implementation.Web;
 
 namespace Selroro.Server.Service.Implementation.Report
 {
@@ -101,7 +97,7 @@ namespace Selroro.Server.Service.Implementation.Report
 
                     if (req.automate)
                     {
-                        TaskModel task = new TaskModel(req, status == 1);
+                        TaskModel task = new TaskModel(req, status == 1, TaskType.Report);
                         int saved = _taskService.Save(task);
                         return saved;
                     }
