@@ -65,9 +65,10 @@ start_redis || { echo "Redis did not start" >&2; echo "0 passed, 1 failed"; exit
 export ConnectionStrings__redis="${ConnectionStrings__redis:-127.0.0.1:6379}"
 
 # An FTP peer for the mall sales (GTO) uploads: the tests start Debian's pyftpdlib on 127.0.0.1:21.
-if ! dpkg -s python3-pyftpdlib >/dev/null 2>&1; then
-  apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq python3-pyftpdlib >/dev/null \
-    || { echo "python3-pyftpdlib did not install" >&2; echo "0 passed, 1 failed"; exit 1; }
+# The PDF reports are written in DejaVu Sans.
+if ! dpkg -s python3-pyftpdlib fonts-dejavu-core >/dev/null 2>&1; then
+  apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq python3-pyftpdlib fonts-dejavu-core >/dev/null \
+    || { echo "python3-pyftpdlib and fonts-dejavu-core did not install" >&2; echo "0 passed, 1 failed"; exit 1; }
 fi
 
 # Mono runs the Studio's .NET Framework programs and their tests (dotnet test starts net48 test hosts
