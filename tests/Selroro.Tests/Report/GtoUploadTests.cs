@@ -30,7 +30,6 @@ namespace Selroro.Tests.Report
 
             _peer = Process.Start(new ProcessStartInfo("/usr/bin/python3",
                 $"-m pyftpdlib -i 127.0.0.1 -p 21 -w -d {_share} -u mall -P secret") { RedirectStandardError = true, RedirectStandardOutput = true });
-            _peer.ErrorDataReceived += (s, e) => { };
             _peer.BeginErrorReadLine();
             _peer.BeginOutputReadLine();
             for (int i = 0; i < 50; i++)
