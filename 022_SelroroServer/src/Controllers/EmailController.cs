@@ -16,6 +16,7 @@ namespace Selroro.Server.Controllers
                 return 0;
 
             var svc = new EmailService();
+            svc.EmailModel = email;
             var result = svc.Send();
 
             return result;

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using QRCoder;
 using Selroro.Server.Controllers.Abstract;
-using Selroro.Server.Domain.Enum.Format;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Utils;
 using System;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.Logging;
 using NSwag.Annotations;
-using Selroro.Server.Enumerations;
 using ServiceStack.Text;
 
 namespace Selroro.Server.Migrators;

@@ -23,7 +23,7 @@ public class NodeService : RepoBase<Node>
 
         r.objects = Read();
         
-        foreach(Node n in r.objects)
+        foreach(Node n in (List<Node>)r.objects)
         {
             n.config = JsonConvert.DeserializeObject<ConfigModel>(n.conf_json);
         }

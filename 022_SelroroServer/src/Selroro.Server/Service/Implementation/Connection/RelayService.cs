@@ -1,13 +1,6 @@
 using Selroro.Server.Domain.Enum.Request;
 using Selroro.Server.Domain.Types;
-using Selroro.Server.Domain.VM;
-using Selroro.Server.Service.Abstract;
-using Selroro.Server.Service.Abstract.Bill;
-using Selroro.Server.Service.Implementation.Bill;
 using Selroro.Server.Service.Implementation.Customer;
-using Selroro.Server.Service.Implementation.Item;
-using Selroro.Server.Service.Implementation.Mail;
-using Selroro.Server.Service.Implementation.Rule;
 using Selroro.Server.Socket;
 
 namespace Selroro.Server.Service.Implementation.Connection

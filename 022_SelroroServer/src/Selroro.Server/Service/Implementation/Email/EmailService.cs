@@ -35,10 +35,12 @@ public class EmailService
             try
             {
                 //Workaround Connect/SSL_Error_SYSCALL
-                smtp.Connect("sunfire.mxrouting.net", 465, true);
+                smtp.Connect(Environment.GetEnvironmentVariable("Email__SmtpHost") ?? "sunfire.mxrouting.net",
+                    int.Parse(Environment.GetEnvironmentVariable("Email__SmtpPort") ?? "465"),
+                    bool.Parse(Environment.GetEnvironmentVariable("Email__SmtpSsl") ?? "true"));
 
                 //Workaround Authentication - The SMTP server requires a secure connection or the client was not authenticated
-                smtp.UseBestLogin("bot@mailer.example", "<SMTP_PASSWORD>");
+                smtp.UseBestLogin("bot@mailer.example", Environment.GetEnvironmentVariable("Email__SmtpPassword") ?? "<SMTP_PASSWORD>");
                 smtp.SendMessage(message);
                 smtp.Close();
                 return 1;

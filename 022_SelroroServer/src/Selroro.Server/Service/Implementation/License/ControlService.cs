@@ -4,6 +4,7 @@ using Selroro.Server.Domain.Entities;
  using Selroro.Server.Service.Implementation.Version;
  
  namespace Selroro.Server.Service.Implementation.License;
+ using Device = Selroro.Server.Domain.Entities.Device;
  
  public class ControlService
  {
