@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Selroro.Server.Enumerations;
 using Selroro.Server.Migrators;
 namespace Selroro.Server.Migrators;
 

@@ -5,14 +5,13 @@ using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Infrastructure;
 using Selroro.Server.Persistence.Implementation;
-using Selroro.Server.Service.Contract.Transaction;
 using Selroro.Server.Service.Implementation.Customer;
 using Selroro.Server.Service.Implementation.Device;
 using Selroro.Server.Service.Implementation.Invoice;
 
 namespace Selroro.Server.Migrators;
 
-public class IdentityMigrator
+public partial class IdentityMigrator
 {
     private readonly CustomerRepo _customerRepo;
     private readonly InvoiceRepo _invoiceRepo;
