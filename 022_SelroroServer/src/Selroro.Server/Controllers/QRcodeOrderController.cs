@@ -50,7 +50,7 @@ namespace Selroro.Server.Controllers
         {
             try
             {
-                return _qRCodeOrderProcessService.Process(m);
+                return (int)_qRCodeOrderProcessService.Process(m);
             }
             catch (Exception ex)
             {

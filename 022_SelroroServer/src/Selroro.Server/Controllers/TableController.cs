@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Mvc;
 using QRCoder;
 using Selroro.Server.Controllers.Abstract;
 using Selroro.Server.Domain.Entities;
-using Selroro.Server.Domain.Enum.Format;
 using Selroro.Server.Domain.Enum.Status;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Infrastructure;

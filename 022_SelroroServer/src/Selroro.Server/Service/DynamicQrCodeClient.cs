@@ -4,7 +4,6 @@ using Flurl;
 using Flurl.Http;
 using Microsoft.Extensions.Hosting;
 using Selroro.License.Core.Model;
-using Selroro.Server.Domain.Enums;
 using Selroro.Server.Infrastructure;
 using Selroro.Server.Service.Implementation.License;
 using Selroro.Server.Utils;

@@ -2,5 +2,7 @@ namespace Selroro.Server.Domain.Enum.Status
 {
     public enum TableReservationStatus
     {
+        Pending,
+        Completed
     }
 }

@@ -2,6 +2,7 @@ using Selroro.Server.Service.Implementation.Invoice;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Enum;
+using Status = Selroro.Server.Domain.Enum.Status;
 
 namespace Selroro.Server.Service.Implementation.Layout
 {

@@ -2,7 +2,8 @@ using Selroro.Server.Domain.Enum;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Persistence.Implementation;
-using static Selroro.Server.Domain.Enum.Status;
+using Selroro.Server.Domain.Enum.Status;
+using Status = Selroro.Server.Domain.Enum.Status;
 
 namespace Selroro.Server.Service.Implementation.Layout
 {

@@ -1,0 +1,6 @@
+namespace Selroro.Server.Domain.Enum.Request.Bell
+{
+    public enum BellRequest
+    {
+    }
+}
