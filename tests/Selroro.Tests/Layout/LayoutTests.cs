@@ -32,9 +32,9 @@ namespace Selroro.Tests.Layout
             return tables.Read(id);
         }
 
-        private static Invoice NewInvoice(int table_id)
+        private static Invoice NewInvoice(int table_id, decimal deposit = 0)
         {
-            var invoice = new Invoice { table_id = table_id, pax = 3, grand_total = 12.5m, ref_id = "R1", datetime_open = DateTime.Now };
+            var invoice = new Invoice { table_id = table_id, pax = 3, grand_total = 12.5m, ref_id = "R1", datetime_open = DateTime.Now, deposit = deposit };
             invoice.id = (int)new InvoiceRepo().Create(invoice);
             return invoice;
         }
@@ -80,7 +80,7 @@ namespace Selroro.Tests.Layout
             tables.Set(walk_in);
             Assert.Equal(TableStatus.OnHold, tables.Read(table.id).status);
             misc.Assign(walk_in);
-            Assert.Equal((20m, reservation.id), (walk_in.deposit, walk_in.reservation.id));
+            Assert.Null(walk_in.reservation);
             misc.CompleteReservation(table.id);
             tables.Reset(walk_in);
             Assert.Equal(TableStatus.Reserved, tables.Read(table.id).status);
@@ -88,8 +88,11 @@ namespace Selroro.Tests.Layout
             // the reservation's own bill: once its time has come the reservation is done and the table free
             reservation.datetime_appt = DateTime.Now.AddMinutes(-1);
             reservations.Update(reservation);
-            var guest = NewInvoice(table.id);
+            var guest = NewInvoice(table.id, reservation.deposit);
             tables.Set(guest);
+            misc.Assign(guest);
+            Assert.Equal(reservation.id, guest.reservation.id);
+            tables.SetStatusPayment(guest);
             misc.CompleteReservation(table.id);
             tables.Reset(guest);
             table = tables.Read(table.id);

@@ -18,22 +18,21 @@ namespace Selroro.Server.Service.Implementation.Layout
             _tableReservationService = tableReservationService;
         }
 
-        // the reservation of the invoice's table: its deposit is taken off the bill
+        // an invoice that carries a deposit (a started reservation) takes the table's reservation, whose payment the receipt shows
         public void Assign(Domain.Entities.Invoice invoice)
         {
-            if (!_tableService.Exist(invoice.table_id))
+            if (invoice.deposit == 0 || !_tableService.Exist(invoice.table_id))
             {
                 return;
             }
 
-            TableModel table = _tableService.Read(invoice.table_id);
-            if (table.reservation == null || table.reservation.id == 0)
+            TableReservationModel reservation = _tableReservationService.Read(_tableService.Read(invoice.table_id));
+            if (reservation.id == 0)
             {
                 return;
             }
 
-            invoice.reservation = table.reservation;
-            invoice.deposit = table.reservation.deposit;
+            invoice.reservation = reservation;
         }
 
         // the table's invoice is closed: a reservation whose time has come is done, the table is no longer held for it
@@ -45,18 +44,19 @@ namespace Selroro.Server.Service.Implementation.Layout
             }
 
             TableModel table = _tableService.Read(table_id);
-            if (table.status != TableStatus.OnHold || table.reservation == null || table.reservation.id == 0)
+            if (table.status != TableStatus.OnHold && table.status != TableStatus.Payment)
             {
                 return;
             }
 
-            if (table.reservation.datetime_appt > DateTime.Now)
+            TableReservationModel reservation = _tableReservationService.Read(table);
+            if (reservation.id == 0 || reservation.datetime_appt > DateTime.Now)
             {
                 return;
             }
 
-            table.reservation.status = TableReservationStatus.Completed;
-            _tableReservationService.Update(table.reservation);
+            reservation.status = TableReservationStatus.Completed;
+            _tableReservationService.Update(reservation);
             _tableService.UpdateOnly(table_id, TableStatus.OpenInvoice);
         }
     }
