@@ -7,6 +7,7 @@ using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Service.Implementation.Appointment;
 using Selroro.Server.Service.Implementation.Bell;
 using Selroro.Server.Service.Implementation.Layout;
+using Selroro.Server.Service.Implementation.Layout.Pax;
 using Selroro.Server.Service.Implementation.Qrcode;
 using Selroro.Server.Service.Implementation.License;
 using Selroro.Server.Socket;
@@ -121,6 +122,22 @@ namespace Selroro.Tests.Layout
 
             orders.Delete(invoice.table_id);
             Assert.False(orders.ExistByTableId(invoice.table_id));
+        }
+
+        [Fact]
+        public void A_queue_takes_its_pax_capacity_while_the_capacity_stands()
+        {
+            var pax = Make<PaxCapacityService>();
+            var id = pax.Create(new PaxCapacityModel { name = "2-4", prefix = "B", min_pax_capacity = 2, max_pax_capacity = 4, datetime_create = DateTime.Now });
+            var queue = new QueueModel { pax_capacity_id = id };
+
+            Assert.True(pax.Validation(queue));
+            pax.Assign(queue);
+            Assert.Equal((id, 4), (queue.pax_capacity.id, queue.pax_capacity.max_pax_capacity));
+
+            Assert.True(pax.Delete(id));
+            Assert.False(pax.Validation(queue));
+            Assert.DoesNotContain(pax.Read().pax_capacity, x => x.id == id);
         }
 
         [Fact]
