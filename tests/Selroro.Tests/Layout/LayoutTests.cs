@@ -1,5 +1,5 @@
 using Microsoft.Extensions.Caching.Memory;
-using Newtonsoft.Json.Linq;
+using Microsoft.AspNetCore.SignalR;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Enum.Status;
 using Selroro.Server.Domain.Models;
@@ -9,9 +9,8 @@ using Selroro.Server.Service.Implementation.Bell;
 using Selroro.Server.Service.Implementation.Layout;
 using Selroro.Server.Service.Implementation.Layout.Pax;
 using Selroro.Server.Service.Implementation.Qrcode;
-using Selroro.Server.Service.Implementation.License;
 using Selroro.Server.Socket;
-using StackExchange.Redis;
+using System.Reflection;
 using Xunit;
 
 namespace Selroro.Tests.Layout
@@ -154,29 +153,47 @@ namespace Selroro.Tests.Layout
             Assert.DoesNotContain(appointments.Read(start).appointment, x => x.id == id);
         }
 
+        // the SignalR clients: records what is sent to all of them
+        public class Clients : DispatchProxy
+        {
+            public List<(string method, object[] args)> Sent;
+            public object Next;
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                if (method.Name != nameof(IClientProxy.SendCoreAsync))
+                    return Next;
+                lock (Sent) Sent.Add(((string)args[0], (object[])args[1]));
+                return Task.CompletedTask;
+            }
+
+            public static T Create<T>(List<(string, object[])> sent, object next)
+            {
+                var proxy = Create<T, Clients>();
+                ((Clients)(object)proxy).Sent = sent;
+                ((Clients)(object)proxy).Next = next;
+                return proxy;
+            }
+        }
+
         [Fact]
-        public async Task The_bell_is_pushed_with_its_table()
+        public void The_bell_is_pushed_with_its_table()
         {
             var table = NewTable(Make<TableService>());
-            HubManager.PubSubManager = new PubSubManager();
-            PubSubManager.RedisClientsManager = RedisClientFactory.GetCallerClient(LicenseStore.GetSignedLicense(false));
+            var sent = new List<(string method, object[] args)>();
+            HubManager.Context = Clients.Create<IHubContext<Hubs>>(sent,
+                Clients.Create<IHubClients>(sent, Clients.Create<IClientProxy>(sent, null)));
             try
             {
-                using var redis = await ConnectionMultiplexer.ConnectAsync(
-                    Environment.GetEnvironmentVariable("ConnectionStrings__redis") ?? "127.0.0.1:6379");
-                var messages = await redis.GetSubscriber().SubscribeAsync(RedisChannel.Literal("Bell"));
-
                 Make<BellService>().Ring(new BellRequestModel { table = new TableModel { id = table.id } });
-
-                var message = await messages.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(10));
-                Assert.Equal(table.id, (int)JArray.Parse(message.Message)[0]["table"]["id"]);
             }
             finally
             {
-                PubSubManager.RedisClientsManager.Dispose();
-                PubSubManager.RedisClientsManager = null;
-                HubManager.PubSubManager = null;
+                HubManager.Context = null;
             }
+
+            var bell = Assert.Single(sent, x => x.method == "Bell");
+            Assert.Equal((table.id, "T"), (((BellModel)bell.args[0]).table.id, ((BellModel)bell.args[0]).table.name));
         }
     }
 }
