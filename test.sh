@@ -45,6 +45,28 @@ if ! dpkg -s libgdiplus >/dev/null 2>&1; then
     || { echo "libgdiplus did not install" >&2; echo "0 passed, 1 failed"; exit 1; }
 fi
 
+# CUPS with two stand-ins for the shop's printers: SelroroPDF (cups-pdf: each job becomes a PDF in the PDF folder
+# of the printing user's home) and SelroroRaw (a raw queue to 127.0.0.1:9100, where a network receipt printer
+# listens). poppler-utils' pdftotext lets the tests read the PDFs.
+start_cups() {
+  if ! command -v cupsd >/dev/null || ! dpkg -s printer-driver-cups-pdf >/dev/null 2>&1 || ! command -v pdftotext >/dev/null; then
+    apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq cups printer-driver-cups-pdf poppler-utils >/dev/null || return 1
+  fi
+  if [ "$(lpstat -r 2>/dev/null)" != "scheduler is running" ]; then
+    cupsd || return 1
+    for _ in $(seq 30); do
+      [ "$(lpstat -r 2>/dev/null)" = "scheduler is running" ] && break
+      sleep 1
+    done
+  fi
+  # The default printer, on US Legal: a PrintDocument takes its page from the default printer when it is made,
+  # and System.Drawing's CUPS code keeps no longer paper a default (a receipt roll is longer than A4).
+  lpadmin -p SelroroPDF -E -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd -o PageSize=Legal 2>/dev/null || return 1
+  lpadmin -d SelroroPDF || return 1
+  lpadmin -p SelroroRaw -E -v socket://127.0.0.1:9100 2>/dev/null || return 1
+}
+start_cups || { echo "CUPS did not start" >&2; echo "0 passed, 1 failed"; exit 1; }
+
 # Redis on 127.0.0.1:6379 with a directory of its own, for the server's pub/sub (RedisClientFactory reads
 # ConnectionStrings__redis).
 start_redis() {

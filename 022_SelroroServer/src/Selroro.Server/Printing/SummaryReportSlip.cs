@@ -71,7 +71,7 @@ public class SummaryReportSlip
         graphics.DrawString(data.datetime_end, body_font, brush, x + min_left, y + py);
         py += graphics.MeasureString("THI", body_font).Height + 10;
         graphics.DrawString("COMPANY : ", body_font, brush, x + left, y + py);
-        graphics.DrawString(data.config.company_name.ToUpper(), body_font, brush, x + min_left, y + py);
+        graphics.DrawString(((ConfigModel)data.config).company_name.ToUpper(), body_font, brush, x + min_left, y + py);
         py += graphics.MeasureString("THI", body_font).Height + 10;
         graphics.DrawString("-----------------------------------------------", body_font, brush, x, y + py);
         py += graphics.MeasureString("KIM", body_font).Height + 10;

@@ -67,7 +67,7 @@ public class OperationManager
                 if (!string.IsNullOrEmpty(printerEntity.printer_name))
                 {
                     _rawPrinterHelper.SendStringToPrinter(printerEntity.printer_name,
-                        System.Text.Encoding.ASCII.GetString(AppDb.cash_drawer_code));
+                        System.Text.Encoding.Latin1.GetString(AppDb.cash_drawer_code));
                 }
             }
         }
@@ -85,7 +85,7 @@ public class OperationManager
                 if (!string.IsNullOrEmpty(printerEntity.printer_name))
                 {
                     _rawPrinterHelper.SendStringToPrinter(printerEntity.printer_name,
-                        System.Text.Encoding.ASCII.GetString(AppDb.cash_drawer_code));
+                        System.Text.Encoding.Latin1.GetString(AppDb.cash_drawer_code));
                 }
             }
         }

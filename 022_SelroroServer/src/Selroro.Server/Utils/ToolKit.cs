@@ -7,7 +7,7 @@ namespace Selroro.Server.Utils
     public static class ToolKit
     {
         /// <summary>The number of line breaks in a wrapped text (one less than its lines).</summary>
-        public static int LinesCount(string s)
+        public static int LinesCount(this string s)
         {
             return string.IsNullOrEmpty(s) ? 0 : s.Count(c => c == '\n');
         }

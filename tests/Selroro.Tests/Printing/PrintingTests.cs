@@ -1,0 +1,147 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Selroro.Server.Domain.Entities;
+using Selroro.Server.Domain.Models;
+using Selroro.Server.Global;
+using Selroro.Server.Helper;
+using Selroro.Server.Infrastructure;
+using Selroro.Server.Printing;
+using Selroro.Server.Service;
+using Selroro.Server.Service.Implementation.Printer;
+using Selroro.Server.Utils;
+using Xunit;
+
+namespace Selroro.Tests.Printing
+{
+    /// <summary>
+    /// Slips printed through CUPS to the stand-in printers that test.sh sets up: SelroroPDF (cups-pdf, a PDF in
+    /// ~/PDF, read back with pdftotext) and SelroroRaw (raw bytes to a receipt printer on 127.0.0.1:9100).
+    /// </summary>
+    public class PrintingTests
+    {
+        private const string PdfPrinter = "SelroroPDF";
+        private const string RawPrinter = "SelroroRaw";
+        private const int RawPrinterPort = 9100;
+
+        private static string PrintedText(Action print)
+        {
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+            var before = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.pdf").ToHashSet() : new HashSet<string>();
+            print();
+
+            var clock = Stopwatch.StartNew();
+            while (clock.Elapsed < TimeSpan.FromSeconds(60))
+            {
+                var pdf = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.pdf").FirstOrDefault(x => !before.Contains(x)) : null;
+                if (pdf != null)
+                {
+                    var pdftotext = Process.Start(new ProcessStartInfo("pdftotext", $"-layout \"{pdf}\" -") { RedirectStandardOutput = true, RedirectStandardError = true });
+                    var text = pdftotext.StandardOutput.ReadToEnd();
+                    pdftotext.WaitForExit();
+                    if (pdftotext.ExitCode == 0 && text.Trim().Length > 0) return text;
+                }
+                Thread.Sleep(500);
+            }
+            throw new TimeoutException($"no PDF from {PdfPrinter} in {folder}");
+        }
+
+        [Fact]
+        public void Shift_report_printed_to_the_queue_holds_the_sales_tax_discount_and_payment_figures()
+        {
+            AppDb.config = new ConfigModel { company_name = "Selroro Test Kitchen", company_address = "1 Test Street" };
+            var line = new InvoiceLine
+            {
+                quantity = 2, subtotal_before_discount = 60m, subtotal = 54m, discount_list = new(),
+                item = new ItemModel { name = "Fried Rice", cost = 10m }, invoice_itemized = new()
+            };
+            var invoice = new Invoice
+            {
+                grand_total = 123.45m, tax = 7.65m, discount_amount = 4m, pax = 3,
+                invoice_line = new() { line }, payment = new()
+            };
+            var report = new ShiftReport(new StringWrapper())
+            {
+                printer = new PrinterModel { printer_name = PdfPrinter },
+                data = new MasterDataModel
+                {
+                    invoice_close = new() { invoice }, invoice_void = new(), item = new(), till = new(),
+                    payment = new() { new PaymentMethodModel { name = "Cash", count = 1, subtotal = 123.45m } },
+                    operation = new OperationHistoryModel { amount_declare = 200m, amount_record = 190m }
+                }
+            };
+
+            var text = PrintedText(report.print);
+
+            Assert.Matches(@"TOTAL SALES\s*:\s*123\.45", text);
+            Assert.Matches(@"TOTAL TAX\s*:\s*7\.65", text);
+            Assert.Matches(@"TOTAL DISCOUNT\s*:\s*10\.00", text);   // the bill's 4 and the line's 60 - 54
+            Assert.Matches(@"CASH:\s*x1\s*123\.45", text);
+            Assert.Matches(@"DIFFERENCE\s*:\s*10\.00", text);
+        }
+
+        [Fact]
+        public async Task The_cash_drawer_kick_code_reaches_the_receipt_printer_raw_and_an_unknown_printer_is_refused()
+        {
+            var printer = new TcpListener(IPAddress.Loopback, RawPrinterPort);
+            printer.Start();
+            try
+            {
+                // As OperationManager.OpenCashDrawer sends AppDb.cash_drawer_code (Startup sets it from the config).
+                var code = MiscUtils.ProcessCashDrawerKickCode(null);
+                Assert.True(new RawPrinterHelper().SendStringToPrinter(RawPrinter, Encoding.Latin1.GetString(code)));
+
+                using var client = await printer.AcceptTcpClientAsync().WaitAsync(TimeSpan.FromSeconds(60));
+                var received = new MemoryStream();
+                client.GetStream().CopyTo(received);
+                Assert.Equal(new byte[] { 27, 112, 0, 25, 250 }, received.ToArray());
+            }
+            finally
+            {
+                printer.Stop();
+            }
+
+            Assert.False(new RawPrinterHelper().SendStringToPrinter("NoSuchPrinter", "\u001bp\0"));
+        }
+
+        [Fact]
+        public async Task A_label_rendered_from_its_template_and_left_in_the_zebra_folder_goes_raw_to_its_printer()
+        {
+            AppDb.path_root = Directory.CreateTempSubdirectory("selroro-root").FullName;
+            Directory.CreateDirectory(Path.GetDirectoryName(Location.TempPrintZebra("x")));
+            var invoice = new Invoice { ref_id = "A0042" };
+            var zpl = new ZplHelper().Render("^XA^FD{{invoice.ref_id}} {{item.name}} {{index}}^FS^XZ", invoice,
+                new ItemModel { name = "Iced Tea" }, new InvoiceItemizedModel(), "1/2");
+            Assert.Equal("^XA^FDA0042 Iced Tea 1/2^FS^XZ", zpl);
+            var file = Location.TempPrintZebra($"{RawPrinter}.{DateTime.Now:yyyyMMddHHmmssfff}.ZPL");
+            File.WriteAllText(file, zpl, Encoding.UTF8);
+
+            var printer = new TcpListener(IPAddress.Loopback, RawPrinterPort);
+            printer.Start();
+            try
+            {
+                new RawPrintHostedService().PrintSpooled();
+
+                using var client = await printer.AcceptTcpClientAsync().WaitAsync(TimeSpan.FromSeconds(60));
+                Assert.Equal(zpl, new StreamReader(client.GetStream()).ReadToEnd());
+                Assert.False(File.Exists(file));
+            }
+            finally
+            {
+                printer.Stop();
+            }
+        }
+
+        [Fact]
+        public void Slip_text_wraps_by_word_or_by_character_and_keeps_its_own_line_breaks()
+        {
+            var wrapper = new StringWrapper();
+
+            Assert.Equal("CHICKEN CHOP\nWITH BLACK\nPEPPER SAUCE", wrapper.Wrap("CHICKEN CHOP WITH BLACK PEPPER SAUCE", 12, true));
+            Assert.Equal("宫保鸡丁\n配白饭", wrapper.Wrap("宫保鸡丁配白饭", 4, false));
+            Assert.Equal("SUPERCALIFRA\nGILISTIC\nNO ICE", wrapper.Wrap("SUPERCALIFRAGILISTIC\nNO ICE", 12));
+            Assert.Equal(string.Empty, wrapper.Wrap(null, 12));
+        }
+    }
+}
