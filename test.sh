@@ -63,7 +63,9 @@ start_cups() {
   # and System.Drawing's CUPS code keeps no longer paper a default (a receipt roll is longer than A4).
   lpadmin -p SelroroPDF -E -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd -o PageSize=Legal 2>/dev/null || return 1
   lpadmin -d SelroroPDF || return 1
+  # Raw jobs left from an earlier run would reach the next listener first.
   lpadmin -p SelroroRaw -E -v socket://127.0.0.1:9100 2>/dev/null || return 1
+  cancel -a SelroroRaw 2>/dev/null || true
 }
 start_cups || { echo "CUPS did not start" >&2; echo "0 passed, 1 failed"; exit 1; }
 

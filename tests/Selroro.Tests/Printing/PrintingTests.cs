@@ -18,7 +18,9 @@ namespace Selroro.Tests.Printing
     /// <summary>
     /// Slips printed through CUPS to the stand-in printers that test.sh sets up: SelroroPDF (cups-pdf, a PDF in
     /// ~/PDF, read back with pdftotext) and SelroroRaw (raw bytes to a receipt printer on 127.0.0.1:9100).
+    /// In the collection of the tests that set AppDb's paths and settings.
     /// </summary>
+    [Collection("AppDb")]
     public class PrintingTests
     {
         private const string PdfPrinter = "SelroroPDF";

@@ -11,6 +11,7 @@ using Xunit;
 namespace Selroro.Tests.Socket
 {
     /// <summary>Pushes through HubManager and PubSubManager to Redis (ConnectionStrings__redis), and Location's paths.</summary>
+    [Collection("AppDb")]
     public class HubManagerTests : IDisposable
     {
         private readonly string _root = Directory.CreateTempSubdirectory("selroro-root").FullName;
