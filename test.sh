@@ -37,7 +37,7 @@ start_mariadb() {
 }
 start_mariadb || { echo "MariaDB did not start" >&2; echo "0 passed, 1 failed"; exit 1; }
 
-export SELRORO_TEST_DB="${SELRORO_TEST_DB:-Server=127.0.0.1;Port=3306;User ID=selroro;Password=selroro;Database=selroro_test}"
+export SELRORO_TEST_DB="${SELRORO_TEST_DB:-Server=127.0.0.1;Port=3306;User ID=selroro;Password=selroro;Database=selroro_test;ConvertZeroDateTime=True}"
 
 # libgdiplus: System.Drawing (images, thumbnails, slips) on Linux.
 if ! dpkg -s libgdiplus >/dev/null 2>&1; then

@@ -14,7 +14,7 @@ namespace Selroro.Tests.Persistence
     {
         public const string Setting = "ConnectionStrings__selroro__connectionString";
         public static readonly string ConnectionString = Environment.GetEnvironmentVariable("SELRORO_TEST_DB")
-            ?? "Server=127.0.0.1;Port=3306;User ID=selroro;Password=selroro;Database=selroro_test";
+            ?? "Server=127.0.0.1;Port=3306;User ID=selroro;Password=selroro;Database=selroro_test;ConvertZeroDateTime=True";
 
         public TestDatabase()
         {

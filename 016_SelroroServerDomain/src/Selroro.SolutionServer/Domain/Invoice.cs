@@ -13,7 +13,7 @@ namespace Selroro.Server.Domain.Entities
     /// An invoice with its lines, payments and what the order process carries along; the row is InvoiceEntity's.
     /// </summary>
     [Serializable]
-    public class Invoice : InvoiceEntity
+    public partial class Invoice : InvoiceEntity
     {
         [Ignore]
         public int device_id { get; set; }
@@ -31,6 +31,8 @@ namespace Selroro.Server.Domain.Entities
         public InvoiceSignatureModel invoice_signature { get; set; }
         [Ignore]
         public List<PaymentModel> payment { get; set; }
+        [Ignore]
+        public List<PaymentModel> payment_history { get; set; }
         [Ignore]
         public int table_switch_id { get; set; }
         [Ignore]

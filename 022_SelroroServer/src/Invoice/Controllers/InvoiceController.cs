@@ -130,7 +130,7 @@ namespace Selroro.Server.Controllers
         }
 
         [ApiExplorerSettings(IgnoreApi = true)]
-        [Route("{page}/{limit}/{tag}")]
+        [Route("api/invoice/{page}/{limit}/{tag}")]
         [HttpGet]
         public object Read(string page, string limit, string tag)
         {

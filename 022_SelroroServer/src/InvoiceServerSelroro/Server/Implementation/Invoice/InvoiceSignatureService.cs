@@ -2,7 +2,6 @@ using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Global;
 using Selroro.Server.Persistence.Implementation;
-using Selroro.Server.Persistence.Repository.Invoice;
 using System;
 using System.Collections.Generic;
 using System.IO;

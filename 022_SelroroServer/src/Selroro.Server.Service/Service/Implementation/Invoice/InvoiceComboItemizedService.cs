@@ -329,25 +329,25 @@ namespace Selroro.Server.Service.Implementation.Invoice
             // criteria for discount for combo
             if (line.discount_percent == 0M && line.discount_amount == 0M)
             {
-                if (line.item.discount_calc_type == Domain.Types.CalcType.Percentage)
+                if (line.item.discount_calc_type == CalcType.Percentage)
                 {
-                    line.discount_calc_type = Domain.Types.CalcType.Percentage;
+                    line.discount_calc_type = CalcType.Percentage;
                     line.discount_percent = line.item.discount_percent;
                 }
-                else if (line.item.discount_calc_type == Domain.Types.CalcType.FixedAmount && line.item.discount_amount > 0)
+                else if (line.item.discount_calc_type == CalcType.FixedAmount && line.item.discount_amount > 0)
                 {
-                    line.discount_calc_type = Domain.Types.CalcType.FixedAmount;
+                    line.discount_calc_type = CalcType.FixedAmount;
                     line.discount_amount = line.item.discount_amount;
                 }
             }
 
-            if (line.discount_calc_type == Domain.Types.CalcType.Percentage && line.discount_percent > 0
+            if (line.discount_calc_type == CalcType.Percentage && line.discount_percent > 0
                 && (line.item.discountable || (line.item.discountable_member && line.customer_id_invoice != 0)))
             {
                 line.discount_amount = Math.Round(subtotal * (line.discount_percent / 100), 2, MidpointRounding.AwayFromZero);
                 line.subtotal = Math.Max(0M, subtotal - line.discount_amount);
             }
-            else if (line.discount_calc_type == Domain.Types.CalcType.FixedAmount && line.discount_amount > 0
+            else if (line.discount_calc_type == CalcType.FixedAmount && line.discount_amount > 0
                 && (line.item.discountable || (line.item.discountable_member && line.customer_id_invoice != 0)))
             {
                 line.subtotal = Math.Max(0M, subtotal - line.discount_amount);
@@ -355,7 +355,7 @@ namespace Selroro.Server.Service.Implementation.Invoice
             else
             {
                 line.discount_amount = 0M;
-                line.discount_calc_type = Domain.Types.CalcType.Percentage;
+                line.discount_calc_type = CalcType.Percentage;
             }
 
             line.subtotal_without_takeout = line.is_take_out ? 0M : line.subtotal;

@@ -3,7 +3,6 @@ using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Persistence.Abstract;
 using Selroro.Server.Persistence.Implementation;
-using Selroro.Server.Service.Abstract;
 using Sentry;
 using System;
 using System.Collections.Generic;

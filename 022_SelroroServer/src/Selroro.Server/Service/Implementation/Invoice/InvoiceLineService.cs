@@ -3,7 +3,6 @@ using Selroro.Server.Domain.Enum.Action;
 using Selroro.Server.Domain.Enum.State;
 using Selroro.Server.Domain.Enum.Status;
 using Selroro.Server.Domain.Models;
-using Selroro.Server.Domain.Other;
 using Selroro.Server.Domain.Types;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Service.Implementation.Product.Item;

@@ -9,6 +9,8 @@ using Newtonsoft.Json;
 
 namespace Selroro.Server.Service.Implementation.Customer
 {
+    using Invoice = Selroro.Server.Domain.Entities.Invoice;
+
     public class TransactionService
     {
         private readonly NodeService _nodeService;
@@ -20,7 +22,7 @@ namespace Selroro.Server.Service.Implementation.Customer
         {
             _nodeService = nodeService;
             _transactionRepo = transactionRepo;
-            _nodes = _nodeService.GetAll().objects;
+            _nodes = (List<Node>)_nodeService.GetAll().objects;
         }
 
         public ResponseObjects GetTxn(int customer_id, int rows, int skip)
@@ -32,7 +34,7 @@ namespace Selroro.Server.Service.Implementation.Customer
 
             rt.objects = list;
 
-            foreach (SyncInv inv in rt.objects)
+            foreach (SyncInv inv in (List<SyncInv>)rt.objects)
             {
                 inv.invoice = JsonConvert.DeserializeObject<Invoice>(inv.inv_json);
                 inv.config = _nodes.First(x=> x.node_store_id == inv.inv_store_id).config;

@@ -1,0 +1,12 @@
+using Selroro.Server.Domain.Models;
+
+namespace Selroro.Server.Service.Implementation.Invoice
+{
+    public partial class InvoiceSignatureService
+    {
+        public List<InvoiceSignatureModel> Read(List<Selroro.Server.Domain.Entities.Invoice> inv_lst, bool all = false, bool is_delete = false)
+        {
+            return Read(string.Join(",", inv_lst.Select(x => x.id)), all, is_delete);
+        }
+    }
+}
