@@ -57,7 +57,7 @@ namespace Selroro.Server
                         .TagForPOSUniqueCode(context.Configuration["posuniquecode"])
                         .Enrich.WithAspnetcoreHttpcontext(services, (hc, le) => 
                         {
-                            le.AddPropertyIfAbsent(new Serilog.Core.LogEventProperty("LoggerName", new Serilog.Events.ScalarValue("MainLogger")));
+                            le.AddPropertyIfAbsent(new Serilog.Events.LogEventProperty("LoggerName", new Serilog.Events.ScalarValue("MainLogger")));
                         })
                         .ReadFrom.Configuration(context.Configuration);
                     
