@@ -13,9 +13,9 @@ namespace Selroro.Identity.Models
         [Index] public int LicenseId { get; set; }
         [Index] public int InvoiceId { get; set; }
         [Index] public int UserId { get; set; }
-        [Ignore] public object Invoice { get; set; }
+        [Ignore] public dynamic Invoice { get; set; }
         public string Status { get; set; }
-        [Ignore] public object Config { get; set; }
+        [Ignore] public dynamic Config { get; set; }
         [StringLength(StringLengthAttribute.MaxText), JsonIgnore] public string InvoiceJson { get; set; }
         [CustomField("MEDIUMTEXT"), JsonIgnore] public string ConfigJson { get; set; }
         public DateTime ClosedAt { get; set; } = DateTime.UtcNow;
