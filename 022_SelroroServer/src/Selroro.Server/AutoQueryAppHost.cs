@@ -21,7 +21,7 @@ namespace Selroro.Server {
 
             container.Register<IDbConnectionFactory>(dbFactory);
 
-            Plugins.Add(new AutoQueryFeature());
+            Plugins.Add(new AutoQueryFeature { AutoQueryServiceBaseType = typeof(Query.MyAutoQueryServiceBase) });
             Plugins.Add(new CorsFeature(allowedOrigins: "localhost*", allowedMethods: "GET, POST, PUT, DELETE, OPTIONS", allowedHeaders: "Content-Type, Authorization", allowCredentials: false));
         }
     }

@@ -100,6 +100,8 @@ namespace ServiceStack.OrmLite
 
         internal string WhereSql => _where;
 
+        public int? Offset => _skip;
+
         public string ToSelectStatement()
         {
             var sql = $"SELECT {_select} FROM {DbValues.Quote(Model.ModelName)}";

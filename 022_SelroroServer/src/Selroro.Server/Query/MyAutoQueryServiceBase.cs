@@ -10,6 +10,7 @@ public abstract class MyAutoQueryServiceBase : AutoQueryServiceBase
         using var db = AutoQuery!.GetDb(dto, base.Request);
 
         var q = AutoQuery.CreateQuery(dto, base.Request.GetRequestParams(), base.Request, db);
+        if (dto is Abstract.QueryBase<From> { limit: int limit } p) q.Limit((p.page ?? 0) * limit, limit);
         var response = await AutoQuery.ExecuteAsync(dto, q, db).ConfigAwait();
 
         return response;

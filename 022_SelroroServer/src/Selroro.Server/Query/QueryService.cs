@@ -2,6 +2,6 @@ using ServiceStack;
 
 namespace Selroro.Server.Query;
 
-public class QueryService: Service
+public class QueryService: ServiceStack.Service
 {    
 }

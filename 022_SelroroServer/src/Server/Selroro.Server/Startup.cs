@@ -450,7 +450,7 @@ namespace Selroro.Server
             }
             Global();
 
-            app.UseServiceStack(new AppHost
+            app.UseServiceStack(new AutoQueryAppHost
             {
                 AppSettings = new NetCoreAppSettings(Configuration)
             });
@@ -619,7 +619,7 @@ namespace Selroro.Server
 
 
 
-            Licensing.RegisterLicense(Selroro.Server.Infrastructure.AppSpace.ServicestackLicence);
+            ServiceStack.Licensing.RegisterLicense(Selroro.Server.Infrastructure.AppSpace.ServicestackLicence);
             Selroro.HtmlToExcel.Excel.Converting.HtmlToExcel.SetLicenseCode(Selroro.Server.Infrastructure.AppSpace.HtmlToExceltLicence);
 
             AppDb.IdentityServerUrl = config.Read(false).deploy_channel == DeployChannel.Test
