@@ -3,18 +3,13 @@ using System.Linq;
 using System.Web.Http;
 using Selroro.Interfaces;
 using Selroro.License.Client.Service;
-using Selroro.Otp;
 using Selroro.Server.Controller.Abstract;
 using Selroro.Server.Persistence.Implementation;
-using Selroro.Server.Service.Enum.Model.Setting;
-using Selroro.Server.Service.Implementation.SMS;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Domain.Models;
-using Selroro.Server.Util.Extension;
 using Selroro.Server.Cache;
-using Type = Selroro.Server.Service.Model.Type;
-using Selroro.Error;
 using Selroro.Server.Domain.Entities;
+using Selroro.Server.Infrastructure;
 
 namespace Selroro.Server.Controller
 {
@@ -34,7 +29,7 @@ namespace Selroro.Server.Controller
                 return auth;
             }
 
-            var configOverride = Storage.config;
+            var configOverride = AppDb.config;
 
             if (!string.IsNullOrEmpty(configOverride.balance_validation_msg?.Trim())
              && configOverride.balance_validation_msg.Contains("{otp}"))
