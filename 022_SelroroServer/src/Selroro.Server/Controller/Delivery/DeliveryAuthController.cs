@@ -15,7 +15,7 @@ namespace Selroro.Server.Controller.Delivery
 
         [Route("")]
         [HttpPost]
-        public Service.Enum.Response.CustomerResponseModel Process(Service.Enum.Request.DeliveryAuthRequestModel req)
+        public Domain.Enum.Response.CustomerResponseModel Process(Domain.Enum.Request.DeliveryAuthRequestModel req)
         {
             try
             {
@@ -23,7 +23,7 @@ namespace Selroro.Server.Controller.Delivery
             }catch(Exception ex)
             {
                 Log._logger.Error(ex);
-                return new Service.Enum.Response.CustomerResponseModel(Service.Model.Status.CustomerResponseStatus.Error, ex.ToString());
+                return new Domain.Enum.Response.CustomerResponseModel(Domain.Enum.Response.CustomerResponseStatus.Error, ex.ToString());
             }
         }
     }

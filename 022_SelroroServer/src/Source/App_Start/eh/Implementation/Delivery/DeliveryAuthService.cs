@@ -227,11 +227,11 @@ namespace Selroro.Server.Service.Implementation.Delivery
 
             if (otps.Count > 0)
             {
-                if (otps.Any(x => x.sms == req.otp))
+                if (otps.Any(x => x.otp == req.otp))
                 {
 
 
-                    var otpdb = otps.OrderByDescending(x => x.timestamp).Where(x => x.sms == req.otp).FirstOrDefault();
+                    var otpdb = otps.OrderByDescending(x => x.timestamp).Where(x => x.otp == req.otp).FirstOrDefault();
 
                     //檢查有效性
                     var t  = DateTime.Now;
@@ -272,9 +272,9 @@ namespace Selroro.Server.Service.Implementation.Delivery
 
             if (otps.Count > 0)
             {
-                if (otps.Any(x => x.sms == otp))
+                if (otps.Any(x => x.otp == otp))
                 {
-                    var otpdb = otps.OrderByDescending(x => x.timestamp).Where(x => x.sms == otp).FirstOrDefault();
+                    var otpdb = otps.OrderByDescending(x => x.timestamp).Where(x => x.otp == otp).FirstOrDefault();
 
                     //檢查有效性
                     var t = DateTime.Now;
@@ -349,7 +349,7 @@ namespace Selroro.Server.Service.Implementation.Delivery
         private static bool CheckDailyLimit(List<DeliveryAuthSmsEntity> list)
         {
             var nowtotd = DateTime.Now.Date;
-            var i = list.Count(x => x.create_on.Date == nowtotd);
+            var i = list.Count(x => new DateTime(x.timestamp).Date == nowtotd);
             if (i > 20)
             {
 
