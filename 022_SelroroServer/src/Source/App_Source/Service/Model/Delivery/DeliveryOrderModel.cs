@@ -1,5 +1,5 @@
 using Selroro.Server.Domain.Entities;
-using Selroro.Server.Service.Model.Invoice;
+using Selroro.Server.Domain.Models;
 using System;
 
 namespace Selroro.Server.Service.Model.Delivery
