@@ -22,6 +22,7 @@ using Telerik.Reporting.Processing;
 using ImageFormat = System.Drawing.Imaging.ImageFormat;
 
 using Selroro.Server.Domain.Enum.Request;
+using Selroro.Server.Domain.Enum.Report;
 using Selroro.Server.Domain.Enum.Action;
 using Selroro.Server.Persistence.Implementation;
 

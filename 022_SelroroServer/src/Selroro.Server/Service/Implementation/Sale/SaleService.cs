@@ -121,8 +121,8 @@ public class SaleService {
                 payments = model.invoice_close.SelectMany(x => x?.payment!)
                     .Where(x => x.payment_method_id == pay.id);
             }
-            pay.subtotal = payments?.Sum(x => x.tender_amount - x.change_amount);
-            pay.count = payments?.Count();
+            pay.subtotal = payments?.Sum(x => x.tender_amount - x.change_amount) ?? 0;
+            pay.count = payments?.Count() ?? 0;
 
             if (pay.subtotal! > 0) {
                 cleansedPaymentList.Add(pay);
@@ -134,8 +134,8 @@ public class SaleService {
                 var payments = model.invoice_foc?.SelectMany(x => x?.payment!)
                     .Where(x => x.payment_method_id == pay.id);
 
-                pay.subtotal = payments?.Sum(x => x.tender_amount - x.change_amount);
-                pay.count = payments?.Count();
+                pay.subtotal = payments?.Sum(x => x.tender_amount - x.change_amount) ?? 0;
+                pay.count = payments?.Count() ?? 0;
 
                 if (pay.subtotal! > 0) {
                     focPaymentList.Add(pay);
@@ -181,11 +181,11 @@ public class SaleService {
         model.pax = model.pax == 0 ? model.invoice_close.Count : model.pax;
 
         if (model.pax > 0) {
-            model.sale_per_pax = Math.Round(model.sale / model.pax!.Value, 2, MidpointRounding.AwayFromZero);
+            model.sale_per_pax = Math.Round(model.sale / model.pax, 2, MidpointRounding.AwayFromZero);
         }
 
         if (model.pax > 0) {
-            model.net_sale_per_pax = Math.Round(model.net_sale / model.pax!.Value, 2, MidpointRounding.AwayFromZero);
+            model.net_sale_per_pax = Math.Round(model.net_sale / model.pax, 2, MidpointRounding.AwayFromZero);
         }
 
         if (model.invoice_close.Count <= 0) {
@@ -264,7 +264,7 @@ public class SaleService {
                 var payment = new LabelDataModel();
                 payment.data = model?.invoice_close?.Where(x => x.datetime_close.Date == d.Date)
                     .SelectMany(x => x.payment!)
-                    .Where(x => x.payment_method_id == pay.id).Sum(x => x.tender_amount - x.change_amount);
+                    .Where(x => x.payment_method_id == pay.id).Sum(x => x.tender_amount - x.change_amount) ?? 0;
                 payment.label = pay.name;
                 
                 payments.Add(payment);
