@@ -6,6 +6,7 @@ using Xunit;
 namespace Selroro.Tests.Infrastructure
 {
     /// <summary>The kitchen slip's texts in the language the settings choose.</summary>
+    [Collection("AppDb")]
     public class TranslationServiceTests
     {
         [Fact]

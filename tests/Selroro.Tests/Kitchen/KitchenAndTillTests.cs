@@ -22,7 +22,7 @@ namespace Selroro.Tests.Kitchen
     {
         // the services as the DI container builds them: repos and services by their widest constructor
         // (no service provider: PrintManager asks it only for the slips these tests don't print)
-        private static T Make<T>() => (T)Make(typeof(T));
+        internal static T Make<T>() => (T)Make(typeof(T));
         private static object Make(Type t) => t == typeof(IServiceProvider) ? null : t == typeof(IMemoryCache) ? new MemoryCache(new MemoryCacheOptions()) :
             Activator.CreateInstance(t, t.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First()
                 .GetParameters().Select(p => Make(p.ParameterType)).ToArray());

@@ -3,6 +3,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using Selroro.Server.Domain.Entities;
+using Selroro.Server.Domain.Enum.State;
+using Selroro.Server.Domain.Types;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Global;
 using Selroro.Server.Helper;
@@ -81,6 +83,32 @@ namespace Selroro.Tests.Printing
             Assert.Matches(@"TOTAL DISCOUNT\s*:\s*10\.00", text);   // the bill's 4 and the line's 60 - 54
             Assert.Matches(@"CASH:\s*x1\s*123\.45", text);
             Assert.Matches(@"DIFFERENCE\s*:\s*10\.00", text);
+        }
+
+        [Fact]
+        public void Kitchen_slip_printed_to_the_queue_holds_the_order_and_sets_the_take_out_units_apart()
+        {
+            AppDb.config = new ConfigModel();
+            Selroro.Server.Service.Implementation.i18n.TranslationService.Init();
+            var slip = Selroro.Tests.Kitchen.KitchenAndTillTests.Make<KitchenSlip>();
+            InvoiceItemizedModel Unit(bool take_out) => new() { state = ObjectState.Active, is_take_out = take_out, actual_price = 9m, actual_price_before_discount = 9m };
+            slip.printer = new PrinterModel { name = "Hot Kitchen", printer_name = PdfPrinter };
+            slip.invoice = new Invoice
+            {
+                ref_id = "K0042", type = InvoiceType.DineIn,
+                invoice_line = new() { new InvoiceLine
+                {
+                    state = ObjectState.Active, uom_type = UomType.Unit, item = new ItemModel { name = "Laksa" },
+                    invoice_itemized = new() { Unit(false), Unit(true), Unit(false) }
+                } }
+            };
+
+            var text = PrintedText(slip.print);
+
+            Assert.Contains("HOT KITCHEN", text);
+            Assert.Contains("#K0042", text);
+            Assert.Matches(@"2\s+Laksa", text);
+            Assert.Matches(@"1\s+Laksa\s+TAKE AWAY", text);
         }
 
         [Fact]
