@@ -14,7 +14,7 @@ namespace Selroro.Server.Service.Implementation.Queue
     public class QueueService
     {
         readonly QueueRepo _repo = new QueueRepo();
-        readonly PaxCapacityService _paxCapacityService = new PaxCapacityService();
+        readonly PaxCapacityService _paxCapacityService = new PaxCapacityService(new PaxCapacityRepo());
         readonly QueueLogService _queueLogService = new QueueLogService();
 
         public QueueService()
@@ -76,7 +76,7 @@ namespace Selroro.Server.Service.Implementation.Queue
 
         public QueueModel Save(QueueModel m)
         {
-            m.timestamp_update = DateTime.UtcNow.ConvertToUnixTimestamp();
+            m.timestamp_update = DatetimeUtility.ConvertToUnixTimestamp(DateTime.UtcNow);
             _repo.Save(m);
 
             var log = new QueueLogModel(m);
