@@ -17,6 +17,10 @@ using Xunit;
 
 namespace Selroro.Tests.Printing
 {
+    /// <summary>The tests that set AppDb's statics, which the Database collection's tests set too: run on their own.</summary>
+    [CollectionDefinition("AppDb", DisableParallelization = true)]
+    public class AppDbCollection { }
+
     /// <summary>
     /// Slips printed through CUPS to the stand-in printers that test.sh sets up: SelroroPDF (cups-pdf, a PDF in
     /// ~/PDF, read back with pdftotext) and SelroroRaw (raw bytes to a receipt printer on 127.0.0.1:9100).
@@ -86,7 +90,7 @@ namespace Selroro.Tests.Printing
         }
 
         [Fact]
-        public void Kitchen_slip_printed_to_the_queue_holds_the_order_and_sets_the_take_out_units_apart()
+        public void The_kitchen_slip_printed_to_the_queue_holds_the_order_and_sets_the_take_out_units_apart()
         {
             AppDb.config = new ConfigModel();
             Selroro.Server.Service.Implementation.i18n.TranslationService.Init();
