@@ -18,7 +18,6 @@ using Microsoft.Extensions.FileProviders;
 using System.IO;
 using Microsoft.AspNetCore.StaticFiles;
 using Selroro.Server.Persistence.Implementation;
-using Selroro.Server.Model;
 using QRCoder;
 using ICSharpCode.SharpZipLib.Zip;
 using Selroro.Server.Service.Implementation.Setting;
@@ -37,7 +36,6 @@ using Selroro.Server.Service.Implementation.License;
 using Selroro.Server.Service.Implementation.Product.Category;
 using Selroro.Server.Service.Implementation.Product.Item;
 using Selroro.Server.Service.Implementation.Version;
-using Selroro.Server.Service.Implementation.Till;
 using Selroro.Server.Service.Implementation.Gto;
 using Selroro.Server.Service.Implementation.Device;
 using Selroro.Server.Service.Implementation.Note;
@@ -85,8 +83,6 @@ using Selroro.License.Core.Model;
 using Selroro.License.Client.Service;
 using Sentry;
 using Flurl.Http;
-using Selroro.Server.Infrastructure.Const;
-using Selroro.Server.Workers.Model;
 
 namespace Selroro.Server
 {
