@@ -10,7 +10,6 @@ using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Printing;
 using Selroro.Server.Service.Implementation.Payment;
 using Selroro.Server.Service.Implementation.Printer;
-using Selroro.Server.Service.Implementation.Validation;
 using Selroro.Server.Workers;
 
 #endregion

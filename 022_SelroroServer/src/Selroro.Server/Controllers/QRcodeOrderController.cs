@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Selroro.Server.Attribute;
 using Selroro.Server.Controllers.Abstract;
+using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Enum.Request;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Domain.Types;

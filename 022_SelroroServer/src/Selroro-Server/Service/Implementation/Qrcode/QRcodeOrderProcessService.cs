@@ -1,4 +1,5 @@
 using Selroro.Server.Domain;
+using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Enum.Action;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Service.Implementation.Invoice;
