@@ -30,7 +30,7 @@ namespace Selroro.Server.Domain.Enum.Action
         Sale,
         SaleRefund,
         UpdateRefund,
-        APPROVE,
+        APPROVE = Create,
         POS_SELL,
         RESTAURANT_SELL,
         QRcode_Order_Pending,

@@ -3,12 +3,12 @@ namespace Selroro.Server.Domain.Enum.Status
     public enum TableStatus
     {
         Free,
-        Open,
+        Open = Free,
         OpenInvoice,
         ORDERING,
         Payment,
         OnHold,
         Reserved,
-        InUsedAlt
+        InUsedAlt = OpenInvoice
     }
 }

@@ -33,7 +33,7 @@ using Invoice = Selroro.Server.Domain.Entities.Invoice;
          invoice.customer_point_total = invoice.customer.Point;
          invoice.customer_balance_total = invoice.customer.Credit;
          
-         msg = TextRenderHelper.Do(text: msg,obj: invoice);
+         msg = TextRenderHelper.Do(input: msg,data: invoice);
  
          var destination_list = new List<string>();
          destination_list.Add(invoice.customer.PhoneNumber);
