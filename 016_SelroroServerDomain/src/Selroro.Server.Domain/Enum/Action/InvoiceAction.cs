@@ -30,11 +30,11 @@ namespace Selroro.Server.Domain.Enum.Action
         Sale,
         SaleRefund,
         UpdateRefund,
-        APPROVE = Create,
         POS_SELL,
         RESTAURANT_SELL,
         QRcode_Order_Pending,
         QRcode_Order_Push,
-        QRcode_Order_Sync
+        QRcode_Order_Sync,
+        APPROVE = Create
     }
 }
