@@ -1,10 +1,6 @@
-using Selroro.Server.Domain.Dto.Model.Main;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Persistence.Implementation;
-using Selroro.Server.Persistence.Interfaces;
-using Selroro.Server.Service.Implementation.Data;
-using Selroro.Server.Service.Interface.Log;
 using ServiceStack.OrmLite;
 using System;
 using System.Collections.Generic;
