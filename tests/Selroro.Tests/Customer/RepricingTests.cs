@@ -8,6 +8,7 @@ using Selroro.Server.Domain.Types;
 using Selroro.Server.Infrastructure;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Service;
+using Selroro.Server.Service.Implementation.Product.Item;
 using Selroro.Tests.Persistence;
 using Xunit;
 
@@ -64,6 +65,8 @@ namespace Selroro.Tests.Customer
                 Assert.Equal(9m, Repriced(ordered));   // in the category, not excluded: 10% off or 1 off
                 Assert.Equal(18m, Repriced(excluded)); // excluded item: only the category's 10% off
                 Assert.Equal(29m, Repriced(other));    // outside the category: only "all but the excluded" 1 off
+                // the menu the service keeps is left as it was: the next order starts from the plain prices
+                Assert.All(sp.GetRequiredService<ItemService>().Get().item, x => Assert.Null(x.repricing));
             }
             finally
             {
