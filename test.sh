@@ -103,7 +103,8 @@ if ! dpkg -s mono-complete >/dev/null 2>&1 || ! command -v Xvfb >/dev/null; then
     || { echo "mono-complete and xvfb did not install" >&2; echo "0 passed, 1 failed"; exit 1; }
 fi
 if [ -z "${DISPLAY:-}" ]; then
-  [ -e /tmp/.X11-unix/X99 ] || { Xvfb :99 -nolisten tcp >/dev/null 2>&1 & sleep 1; }
+  # a socket left by an Xvfb that is gone would keep a new one from starting
+  pgrep -f "Xvfb :99" >/dev/null || { rm -f /tmp/.X11-unix/X99 /tmp/.X99-lock; Xvfb :99 -nolisten tcp >/dev/null 2>&1 & sleep 1; }
   export DISPLAY=:99
 fi
 

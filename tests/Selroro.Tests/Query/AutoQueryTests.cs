@@ -1,20 +1,22 @@
-using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Hosting.Server.Features;
-using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
-using Selroro.Server;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Persistence.Implementation;
-using ServiceStack;
+using Selroro.Tests.Start;
 using Xunit;
 
 namespace Selroro.Tests.Query
 {
-    /// <summary>The [Route] query DTOs served by AutoQueryAppHost on Kestrel, answering from MariaDB.</summary>
-    [Collection("Database")]
-    public class AutoQueryTests
+    /// <summary>The [Route] query DTOs served by the program's ServiceStack host (job S2), answering from MariaDB.</summary>
+    [Collection("AppDb")]
+    public class AutoQueryTests : IClassFixture<ServerFixture>
     {
+        private readonly ServerFixture _server;
+
+        public AutoQueryTests(ServerFixture server)
+        {
+            _server = server;
+        }
+
         [Fact]
         public async Task Items_and_categories_are_found_by_a_query_string_and_paged()
         {
@@ -23,12 +25,7 @@ namespace Selroro.Tests.Query
             var ids = Enumerable.Range(0, 3).Select(i => (int)itemRepo.Create(new ItemEntity { codename = name, name = "item" + i })).ToList();
             var categoryId = (int)new CategoryRepo().Create(new CategoryEntity { name = name, sequence = 4 });
 
-            var builder = WebApplication.CreateBuilder();
-            builder.WebHost.UseUrls("http://127.0.0.1:0");
-            await using var app = builder.Build();
-            app.UseServiceStack(new AutoQueryAppHost());
-            await app.StartAsync();
-            using var http = new HttpClient { BaseAddress = new Uri(app.Services.GetRequiredService<Microsoft.AspNetCore.Hosting.Server.IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First()) };
+            var http = _server.Http;
 
             var page = JObject.Parse(await http.GetStringAsync($"/api/items?codename={name}&limit=2&page=1"));
             Assert.Equal(3, (int)page["Total"]);

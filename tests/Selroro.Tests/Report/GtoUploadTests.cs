@@ -4,6 +4,10 @@ using Selroro.Server.Domain.Models;
 using Selroro.Server.Global;
 using Selroro.Server.Helper;
 using Selroro.Server.Infrastructure;
+using Selroro.Server.Persistence.Implementation;
+using Selroro.Server.Service.Implementation.Gto;
+using Selroro.Tests.Start;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Selroro.Tests.Report
@@ -12,15 +16,17 @@ namespace Selroro.Tests.Report
     /// A mall sales (GTO) file goes up through FtpHelper (the Limilabs Ftp stand-in on FluentFTP) to an FTP
     /// peer on this machine: Debian's pyftpdlib on 127.0.0.1:21, which config.json's gto_ftp_* values name.
     /// </summary>
-    [Collection("Database")]
-    public class GtoUploadTests : IDisposable
+    [Collection("AppDb")]
+    public class GtoUploadTests : IDisposable, IClassFixture<ServerFixture>
     {
+        private readonly ServerFixture _server;
         private readonly string _root = Path.Combine(Path.GetTempPath(), "gto-" + Guid.NewGuid().ToString("N"));
         private readonly string _share;
         private readonly Process _peer;
 
-        public GtoUploadTests()
+        public GtoUploadTests(ServerFixture server)
         {
+            _server = server;
             _share = Path.Combine(_root, "ftp");
             Directory.CreateDirectory(_share);
             AppDb.path_root = _root;
@@ -66,6 +72,30 @@ namespace Selroro.Tests.Report
             Assert.True(FtpHelper.CreateFolder(conn, "/2026"));
             Assert.True(FtpHelper.FolderExist(conn, "/2026"));
             Assert.True(Directory.Exists(Path.Combine(_share, "2026")));
+        }
+
+        [Fact]
+        public void Each_closed_day_goes_up_once_through_the_mall_service_that_config_names()
+        {
+            var day = DateTime.Today.AddDays(-1);
+            var repo = new GTORepo();
+            foreach (var row in repo.Select(x => x.datetime == day))
+                repo.Delete(row.id, hard_delete: true);
+            AppDb.config.gto_interface = "jalnebex";
+            AppDb.config.gto_genesis_date = day.ToString("yyyy-MM-dd");
+            AppDb.config.gto_upload_time = "00:00";
+            var file = Path.Combine(_share, "TD_" + day.ToString("yyyyMMdd") + ".txt");
+
+            using (var scope = _server.App.Services.CreateScope())
+                scope.ServiceProvider.GetRequiredService<GtoService>().Audit();
+            var gto = Assert.Single(repo.Select(x => x.datetime == day));
+            Assert.True(gto.upload);
+            Assert.StartsWith($"0007|{day:yyyyMMdd}|{gto.id}|", File.ReadAllText(file));
+
+            File.Delete(file);
+            using (var scope = _server.App.Services.CreateScope())
+                scope.ServiceProvider.GetRequiredService<GtoService>().Audit();
+            Assert.False(File.Exists(file));
         }
 
         public void Dispose()

@@ -477,6 +477,8 @@ namespace Selroro.Server.Domain.Models
         //To free up server load by using offline client
         public string deploy_channel { get; set; }
 
+        public int client_id { get; set; }
+
         //General Menu INFO->prompt
         public bool debug { get; set; }
 

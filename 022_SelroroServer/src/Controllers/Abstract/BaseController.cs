@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Mvc;
 
 namespace Selroro.Server.Controllers.Abstract;
 
-[ApiController, EnableCors("Policy")]
+[ApiController, EnableCors("MyPolicy")]
 public class BaseController : ControllerBase
 {
 }

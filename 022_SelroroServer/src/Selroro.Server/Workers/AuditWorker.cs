@@ -1,5 +1,6 @@
 using Microsoft.Extensions.Hosting;
 using Selroro.Server.Service.Implementation.Discount;
+using Selroro.Server.Service.Implementation.Gto;
 using Sentry;
 
 namespace Selroro.Server.Workers;
@@ -23,6 +24,7 @@ public class AuditWorker : BackgroundService
             {
                 using var scope = _scopeFactory.CreateScope();
                 scope.ServiceProvider.GetRequiredService<DiscountService>().AuditWorker();
+                scope.ServiceProvider.GetRequiredService<GtoService>().Audit();
             }
             catch (Exception ex)
             {

@@ -396,6 +396,10 @@ namespace Selroro.Server
             services.AddScoped<ZplHelper>();
 
             services.AddScoped<OperationManager>();
+            services.AddScoped<PrintManager>();
+            services.AddScoped<Receipt3>();
+            services.AddScoped<DynamicQrCodeClient>();
+            services.AddSingleton<ISingleTaskProcessor, SingleTaskProcessor>();
 
             services.AddCors(options =>
             {
@@ -441,11 +445,16 @@ namespace Selroro.Server
             if (_env.IsDevelopment())
             {
                 app.UseOpenApi();
-                app.UseSwaggerUi3();
+                app.UseSwaggerUi();
 
             }
             Global();
+            ConfigurePipeline(app, env, sp);
+        }
 
+        // The pipeline Configure sets up once Global() has passed.
+        public void ConfigurePipeline(IApplicationBuilder app, IWebHostEnvironment env, IServiceProvider sp)
+        {
             app.UseServiceStack(new AutoQueryAppHost
             {
                 AppSettings = new NetCoreAppSettings(Configuration)
@@ -480,6 +489,8 @@ namespace Selroro.Server
             app.UseEndpoints(e =>
             {
                 e.MapGet("/", async (HttpContext context) => { await context.Response.WriteAsync("Welcome to running ASP.NET Core on AWS Lambda"); });
+                e.MapControllers();
+                e.MapHub<Hubs>("/hubs/signalr");
             });
 
             HubManager.Context = sp.GetService<IHubContext<Hubs>>();
@@ -678,10 +689,17 @@ namespace Selroro.Server
 
         private sealed class JwtBearerConfigureService : IPostConfigureOptions<JwtBearerOptions>
         {
+            private readonly IOptions<IdentityOptions> _identityOptions;
+
+            public JwtBearerConfigureService(IOptions<IdentityOptions> identityOptions)
+            {
+                _identityOptions = identityOptions;
+            }
+
             public void PostConfigure(string name, JwtBearerOptions options)
             {
                 var rsa = RSA.Create();
-                var publicKey = Selroro.Identity.TypeConverterExtension.ToByteArray("IDENTITY_PUBLIC_KEY_PLACEHOLDER");
+                var publicKey = Selroro.Identity.TypeConverterExtension.ToByteArray(_identityOptions.Value.PublicKey);
                 rsa.ImportSubjectPublicKeyInfo(publicKey, out _);
 
                 options.IncludeErrorDetails = true;

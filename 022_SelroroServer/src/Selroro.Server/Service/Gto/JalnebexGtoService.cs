@@ -3,7 +3,6 @@ using Flurl.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using QRCoder;
-using Selroro.Domain.Entities;
 using Selroro.Server.Domain.Entities;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Global;
@@ -11,7 +10,6 @@ using Selroro.Server.Helper;
 using Selroro.Server.Infrastructure;
 using Selroro.Server.Service.Implementation.Invoice;
 using Selroro.Server.Service.Implementation.Product.Item;
-using Selroro.Server.Templates;
 using Telerik.Reporting;
 using Telerik.Reporting.Processing;
 

@@ -1,0 +1,15 @@
+using Selroro.Server.Service.Implementation.Invoice;
+
+namespace Selroro.Server.Service.Implementation.Gto
+{
+    /// <summary>
+    /// The Sinp mall's sales file. Its own format is not in the first commit: it writes and uploads the day
+    /// summary of JalnebexGtoService.
+    /// </summary>
+    public class SinpGtoService : JalnebexGtoService
+    {
+        public SinpGtoService(InvoiceService invoiceService) : base(invoiceService)
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Selroro.Server.Service.Implementation.Invoice;
+
+namespace Selroro.Server.Service.Implementation.Gto
+{
+    /// <summary>
+    /// The St mall's sales file. Its own format is not in the first commit: it writes and uploads the day
+    /// summary of JalnebexGtoService.
+    /// </summary>
+    public class StGtoService : JalnebexGtoService
+    {
+        public StGtoService(InvoiceService invoiceService) : base(invoiceService)
+        {
+        }
+    }
+}
