@@ -2,18 +2,27 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Selroro.Interfaces;
+using Selroro.Server;
+using Selroro.Server.Controllers;
 using Selroro.Server.Domain.Entities;
+using Selroro.Server.Domain.Enum.Action;
 using Selroro.Server.Domain.Enum.State;
 using Selroro.Server.Domain.Types;
 using Selroro.Server.Domain.Models;
 using Selroro.Server.Global;
 using Selroro.Server.Helper;
 using Selroro.Server.Infrastructure;
+using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Printing;
 using Selroro.Server.Service;
 using Selroro.Server.Service.Implementation.Printer;
 using Selroro.Server.Utils;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 namespace Selroro.Tests.Printing
 {
@@ -26,7 +35,7 @@ namespace Selroro.Tests.Printing
     /// ~/PDF, read back with pdftotext) and SelroroRaw (raw bytes to a receipt printer on 127.0.0.1:9100).
     /// In the collection of the tests that set AppDb's paths and settings.
     /// </summary>
-    [Collection("AppDb")]
+    [Collection("AppDb"), TestCaseOrderer("Selroro.Tests.Printing.ShiftReportFirst", "Selroro.Tests")]
     public class PrintingTests
     {
         private const string PdfPrinter = "SelroroPDF";
@@ -87,6 +96,39 @@ namespace Selroro.Tests.Printing
             Assert.Matches(@"TOTAL DISCOUNT\s*:\s*10\.00", text);   // the bill's 4 and the line's 60 - 54
             Assert.Matches(@"CASH:\s*x1\s*123\.45", text);
             Assert.Matches(@"DIFFERENCE\s*:\s*10\.00", text);
+        }
+
+        [Fact]
+        public void A_receipt_printed_for_a_transaction_goes_to_the_receipt_printer_with_its_lines_and_discounts()
+        {
+            new Selroro.Tests.Persistence.TestDatabase();
+            AppDb.config = new ConfigModel();   // the server's own settings (Startup reads them from config.json)
+            new PrinterRepo().Save(new PrinterEntity { type = PrinterType.RECEIPT, name = "Counter", printer_name = PdfPrinter });
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ApplicationName = typeof(Startup).Assembly.GetName().Name });
+            new Startup(builder.Configuration, builder.Environment).ConfigureServices(builder.Services);
+            using var app = builder.Build();
+            using var scope = app.Services.CreateScope();
+            var controller = ActivatorUtilities.CreateInstance<TransactionController>(scope.ServiceProvider);
+            InvoiceItemizedModel Unit() => new() { actual_price = 27m, actual_price_before_discount = 30m, discount_amount = 3m, discount_calc_type = CalcType.FixedAmount };
+            var invoice = new Invoice
+            {
+                ref_id = "R0042", action = InvoiceAction.Open, invoice_line = new() { new InvoiceLine
+                {
+                    item = new ItemModel { name = "Fried Rice", is_print = true, type = ItemType.Standard },
+                    invoice_itemized = new() { Unit(), Unit() },
+                    discount_list = new() { new InvoiceLineDiscount { name = "Member", discount_percent = 10m, discount_amount = 5.40m } }
+                } }
+            };
+            var config = new ConfigModel { company_name = "Selroro Test Kitchen", company_tax_reg_no = "", receipt_invoice_no_font = 10 };
+
+            // a transaction of another shop of the licence: no table or staff of this server's to show
+            var text = PrintedText(() => controller.PrintReceipt(new Selroro.Identity.Models.Transaction { Invoice = invoice, Config = config, LicenseId = 7 }));
+
+            Assert.Contains("SELRORO TEST KITCHEN", text);
+            Assert.Contains("#R0042", text);
+            Assert.Matches(@"2\s+Fried Rice\s+60\.00", text);
+            Assert.Matches(@"Flat Disc\.\s+-6", text);
+            Assert.Matches(@"Member@10.*-5\.40", text);
         }
 
         [Fact]
@@ -177,5 +219,15 @@ namespace Selroro.Tests.Printing
             Assert.Equal("SUPERCALIFRA\nGILISTIC\nNO ICE", wrapper.Wrap("SUPERCALIFRAGILISTIC\nNO ICE", 12));
             Assert.Equal(string.Empty, wrapper.Wrap(null, 12));
         }
+    }
+
+    /// <summary>
+    /// Runs the shift report first. System.Drawing's CUPS code gives the first PrintDocument of a process the
+    /// queue's paper (Legal) and every later one A4, which is shorter than a shift report.
+    /// </summary>
+    public class ShiftReportFirst : ITestCaseOrderer
+    {
+        public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase
+            => testCases.OrderBy(x => x.TestMethod.Method.Name.StartsWith("Shift_report") ? 0 : 1);
     }
 }
