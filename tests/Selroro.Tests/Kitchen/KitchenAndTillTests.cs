@@ -67,7 +67,7 @@ namespace Selroro.Tests.Kitchen
         }
 
         [Fact]
-        public void A_business_day_opens_once_takes_cash_in_and_out_and_closes_with_the_till_total()
+        public void A_business_day_opens_with_its_float_once_takes_cash_in_out_and_sales_and_closes_with_the_till_total()
         {
             AppDb.path_root ??= Path.GetTempPath();
             AppDb.config = new ConfigModel { shift_end_with_open_tables = true, report_shift_disable = true };
@@ -76,18 +76,22 @@ namespace Selroro.Tests.Kitchen
             if (latest.status == OperationStatus.OPEN)
                 manager.Save(new OperationHistoryModel { id = latest.id, action = ActionCodeBase.CLOSE_REGISTER });
 
-            var id = manager.Save(new OperationHistoryModel { action = ActionCodeBase.OPEN_REGISTER });
+            // opened with its float
+            var id = manager.Save(new OperationHistoryModel { action = ActionCodeBase.OPEN_REGISTER, amount = 100m });
             Assert.True(id > 0);
             Assert.Equal(0, manager.Save(new OperationHistoryModel { action = ActionCodeBase.OPEN_REGISTER }));
 
-            // cash in is kept positive, cash out negative, whichever sign they come with
+            // cash in is kept positive, cash out negative, whichever sign they come with; a cash sale counts its tender less change
             Assert.True(manager.ProcessTill(new TillModel { action = TillAction.PAY_IN, amount = -50m, operation_history_id = id }) > 0);
             Assert.True(manager.ProcessTill(new TillModel { action = TillAction.PAY_OUT, amount = 20m, operation_history_id = id }) > 0);
-            Assert.Equal(30m, manager.FindLatestOperation().amount);
+            manager.CreateTillItem(new Invoice { payment = new() { new PaymentModel { tender_amount = 20m, change_amount = 7.10m, payment_method = new PaymentMethodModel { is_cash = true } } } });
+            Assert.Equal(142.90m, manager.FindLatestOperation().amount);
+            Assert.Equal(new[] { TillType.OpenBalance, TillType.PaidIn, TillType.PaidOut, TillType.invoice },
+                manager.FindTills(manager.FindOperationById(id)).Select(x => x.type));
 
-            Assert.Equal(id, manager.Save(new OperationHistoryModel { id = id, action = ActionCodeBase.CLOSE_REGISTER, amount_declare = 28m }));
+            Assert.Equal(id, manager.Save(new OperationHistoryModel { id = id, action = ActionCodeBase.CLOSE_REGISTER, amount_declare = 140m }));
             var closed = manager.FindOperationById(id);
-            Assert.Equal((OperationStatus.CLOSED, 30m, 28m), (closed.status, closed.amount_record, closed.amount_declare));
+            Assert.Equal((OperationStatus.CLOSED, 142.90m, 140m), (closed.status, closed.amount_record, closed.amount_declare));
             Assert.Equal(0, manager.Save(new OperationHistoryModel { id = id, action = ActionCodeBase.CLOSE_REGISTER }));
         }
     }

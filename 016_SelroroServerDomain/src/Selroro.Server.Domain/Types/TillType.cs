@@ -8,8 +8,8 @@ namespace Selroro.Server.Domain.Types
         PAY_OUT,
         DECLARATION,
         VARIANCE,
-        OpenBalance,
-        PaidIn,
-        PaidOut
+        OpenBalance = initial_deposit,
+        PaidIn = DEPOSIT,
+        PaidOut = PAY_OUT
     }
 }

@@ -368,6 +368,13 @@ public class OperationManager
             HubManager.PushOperation(this);
             return tillId;
         }
+        else if (m.action == TillAction.initial_deposit || m.action == TillAction.invoice)
+        {
+            ((TillEntity)m).status = 1;
+            int tillId = SaveTill(m);
+            HubManager.PushOperation(this);
+            return tillId;
+        }
 
         return 0;
     }

@@ -2,14 +2,14 @@ namespace Selroro.Server.Domain.Enum.Action
 {
     public enum TillAction
     {
+        DRAWER_OPEN,
         invoice,
         initial_deposit,
-        InitialPreFloat,
         PAY_IN,
         PAY_OUT,
-        CashTransfer,
         DECLARATION,
         VARIANCE,
-        DRAWER_OPEN
+        InitialPreFloat = initial_deposit,
+        CashTransfer = invoice
     }
 }
