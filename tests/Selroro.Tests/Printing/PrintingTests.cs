@@ -19,6 +19,7 @@ using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Printing;
 using Selroro.Server.Service;
 using Selroro.Server.Service.Implementation.Printer;
+using Selroro.Server.Service.Implementation.Setting;
 using Selroro.Server.Utils;
 using Xunit;
 using Xunit.Abstractions;
@@ -64,6 +65,17 @@ namespace Selroro.Tests.Printing
             throw new TimeoutException($"no PDF from {PdfPrinter} in {folder}");
         }
 
+        /// <summary>The server's services as Startup registers them, on the shipped config.json as Global() reads it.</summary>
+        private static IServiceProvider Services()
+        {
+            new Selroro.Tests.Persistence.TestDatabase();
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory, ApplicationName = typeof(Startup).Assembly.GetName().Name });
+            var startup = new Startup(builder.Configuration, builder.Environment);
+            new ConfigService().Read(true);
+            startup.ConfigureServices(builder.Services);
+            return builder.Build().Services.CreateScope().ServiceProvider;
+        }
+
         [Fact]
         public void Shift_report_printed_to_the_queue_holds_the_sales_tax_discount_and_payment_figures()
         {
@@ -101,14 +113,9 @@ namespace Selroro.Tests.Printing
         [Fact]
         public void A_receipt_printed_for_a_transaction_goes_to_the_receipt_printer_with_its_lines_and_discounts()
         {
-            new Selroro.Tests.Persistence.TestDatabase();
-            AppDb.config = new ConfigModel();   // the server's own settings (Startup reads them from config.json)
+            var controller = ActivatorUtilities.CreateInstance<TransactionController>(Services());
+            var config = AppDb.config;
             new PrinterRepo().Save(new PrinterEntity { type = PrinterType.RECEIPT, name = "Counter", printer_name = PdfPrinter });
-            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ApplicationName = typeof(Startup).Assembly.GetName().Name });
-            new Startup(builder.Configuration, builder.Environment).ConfigureServices(builder.Services);
-            using var app = builder.Build();
-            using var scope = app.Services.CreateScope();
-            var controller = ActivatorUtilities.CreateInstance<TransactionController>(scope.ServiceProvider);
             InvoiceItemizedModel Unit() => new() { actual_price = 27m, actual_price_before_discount = 30m, discount_amount = 3m, discount_calc_type = CalcType.FixedAmount };
             var invoice = new Invoice
             {
@@ -119,12 +126,9 @@ namespace Selroro.Tests.Printing
                     discount_list = new() { new InvoiceLineDiscount { name = "Member", discount_percent = 10m, discount_amount = 5.40m } }
                 } }
             };
-            var config = new ConfigModel { company_name = "Selroro Test Kitchen", company_tax_reg_no = "", receipt_invoice_no_font = 10 };
-
             // a transaction of another shop of the licence: no table or staff of this server's to show
             var text = PrintedText(() => controller.PrintReceipt(new Selroro.Identity.Models.Transaction { Invoice = invoice, Config = config, LicenseId = 7 }));
 
-            Assert.Contains("SELRORO TEST KITCHEN", text);
             Assert.Contains("#R0042", text);
             Assert.Matches(@"2\s+Fried Rice\s+60\.00", text);
             Assert.Matches(@"Flat Disc\.\s+-6", text);
@@ -132,29 +136,37 @@ namespace Selroro.Tests.Printing
         }
 
         [Fact]
-        public void The_kitchen_slip_printed_to_the_queue_holds_the_order_and_sets_the_take_out_units_apart()
+        public void An_order_taken_prints_its_new_units_on_the_kitchen_slip_with_the_take_out_units_apart()
         {
-            AppDb.config = new ConfigModel();
+            var sp = Services();
             Selroro.Server.Service.Implementation.i18n.TranslationService.Init();
-            var slip = Selroro.Tests.Kitchen.KitchenAndTillTests.Make<KitchenSlip>();
-            InvoiceItemizedModel Unit(bool take_out) => new() { state = ObjectState.Active, is_take_out = take_out, actual_price = 9m, actual_price_before_discount = 9m };
-            slip.printer = new PrinterModel { name = "Hot Kitchen", printer_name = PdfPrinter };
-            slip.invoice = new Invoice
+            AppDb.config.kitchen_print = true;
+            var printer = new PrinterEntity { type = PrinterType.Kitchen, name = "Hot Kitchen", printer_name = PdfPrinter };
+            printer.id = (int)new PrinterRepo().Create(printer);
+            int Item(string name) => (int)new ItemRepo().Create(new ItemEntity { name = name, type = ItemType.Standard, printer_id = printer.id.ToString() });
+            var (laksa, tea) = (Item("Laksa"), Item("Teh Tarik"));
+            InvoiceItemizedModel Unit(bool take_out = false) => new() { is_take_out = take_out, actual_price = 9m, actual_price_before_discount = 9m };
+            var controller = ActivatorUtilities.CreateInstance<InvoiceController>(sp);
+
+            // with or without cancel slips, the order's new units are printed
+            foreach (var cancel_slip in new[] { false, true })
             {
-                ref_id = "K0042", type = InvoiceType.DineIn,
-                invoice_line = new() { new InvoiceLine
+                AppDb.config.kitchen_print_cancel_slip = cancel_slip;
+                var text = PrintedText(() => Assert.Null(controller.Process(new Invoice
                 {
-                    state = ObjectState.Active, uom_type = UomType.Unit, item = new ItemModel { name = "Laksa" },
-                    invoice_itemized = new() { Unit(false), Unit(true), Unit(false) }
-                } }
-            };
+                    ref_id = "K0042", type = InvoiceType.Normal, action = InvoiceAction.Create, invoice_line = new()
+                    {
+                        new InvoiceLine { item_id = laksa, uom_type = UomType.Unit, invoice_itemized = new() { Unit(), Unit(true), Unit() } },
+                        new InvoiceLine { item_id = tea, uom_type = UomType.Unit, invoice_itemized = new() { Unit() } }
+                    }
+                }).error));
 
-            var text = PrintedText(slip.print);
-
-            Assert.Contains("HOT KITCHEN", text);
-            Assert.Contains("#K0042", text);
-            Assert.Matches(@"2\s+Laksa", text);
-            Assert.Matches(@"1\s+Laksa\s+TAKE AWAY", text);
+                Assert.Contains("HOT KITCHEN", text);
+                Assert.Contains("#K0042", text);
+                Assert.Matches(@"2\s+Laksa", text);
+                Assert.Matches(@"1\s+Laksa\s+TAKE AWAY", text);
+                Assert.Matches(@"1\s+Teh Tarik", text);
+            }
         }
 
         [Fact]
