@@ -24,7 +24,7 @@ namespace Selroro.Tests.Infrastructure
 
             AppDb.config = new ConfigModel { Language = "fr" };
             TranslationService.Init();
-            Assert.Equal("VOID", TranslationService.Translate("Void"));
+            Assert.Equal("VOID", TranslationService.Translate(Selroro.Server.Domain.Enum.State.ObjectState.Void.ToString()));
         }
     }
 }

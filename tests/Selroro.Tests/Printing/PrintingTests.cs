@@ -18,6 +18,7 @@ using Selroro.Server.Infrastructure;
 using Selroro.Server.Persistence.Implementation;
 using Selroro.Server.Printing;
 using Selroro.Server.Service;
+using Selroro.Server.Service.Implementation.Invoice;
 using Selroro.Server.Service.Implementation.Printer;
 using Selroro.Server.Service.Implementation.Setting;
 using Selroro.Server.Utils;
@@ -140,26 +141,26 @@ namespace Selroro.Tests.Printing
         {
             var sp = Services();
             Selroro.Server.Service.Implementation.i18n.TranslationService.Init();
-            AppDb.config.kitchen_print = true;
             var printer = new PrinterEntity { type = PrinterType.Kitchen, name = "Hot Kitchen", printer_name = PdfPrinter };
             printer.id = (int)new PrinterRepo().Create(printer);
             int Item(string name) => (int)new ItemRepo().Create(new ItemEntity { name = name, type = ItemType.Standard, printer_id = printer.id.ToString() });
             var (laksa, tea) = (Item("Laksa"), Item("Teh Tarik"));
             InvoiceItemizedModel Unit(bool take_out = false) => new() { is_take_out = take_out, actual_price = 9m, actual_price_before_discount = 9m };
             var controller = ActivatorUtilities.CreateInstance<InvoiceController>(sp);
+            Invoice order = null;
 
             // with or without cancel slips, the order's new units are printed
             foreach (var cancel_slip in new[] { false, true })
             {
                 AppDb.config.kitchen_print_cancel_slip = cancel_slip;
-                var text = PrintedText(() => Assert.Null(controller.Process(new Invoice
+                var text = PrintedText(() => Assert.Null((order = controller.Process(new Invoice
                 {
                     ref_id = "K0042", type = InvoiceType.Normal, action = InvoiceAction.Create, invoice_line = new()
                     {
                         new InvoiceLine { item_id = laksa, uom_type = UomType.Unit, invoice_itemized = new() { Unit(), Unit(true), Unit() } },
                         new InvoiceLine { item_id = tea, uom_type = UomType.Unit, invoice_itemized = new() { Unit() } }
                     }
-                }).error));
+                })).error));
 
                 Assert.Contains("HOT KITCHEN", text);
                 Assert.Contains("#K0042", text);
@@ -167,6 +168,14 @@ namespace Selroro.Tests.Printing
                 Assert.Matches(@"1\s+Laksa\s+TAKE AWAY", text);
                 Assert.Matches(@"1\s+Teh Tarik", text);
             }
+
+            // a later Save that adds a unit to a line prints that unit alone
+            var saved = sp.GetRequiredService<InvoiceService>().Read(order.id, false);
+            saved.action = InvoiceAction.Save;
+            saved.invoice_line.Single(x => x.item_id == tea).invoice_itemized.Add(Unit());
+            var change = PrintedText(() => Assert.Null(controller.Process(saved).error));
+            Assert.Matches(@"1\s+Teh Tarik", change);
+            Assert.DoesNotContain("Laksa", change);
         }
 
         [Fact]

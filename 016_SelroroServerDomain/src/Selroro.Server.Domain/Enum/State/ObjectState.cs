@@ -7,8 +7,6 @@ namespace Selroro.Server.Domain.Enum.State
         Added,
         Modified,
         Deleted,
-        Void,
-        Paid,
         Cancelled,
         Selected,
         New = Added,
@@ -17,6 +15,8 @@ namespace Selroro.Server.Domain.Enum.State
         Active = Added,
         Updated = Modified,
         NoChange = Unchanged,
-        Delete = Deleted
+        Delete = Deleted,
+        Paid = Modified,
+        Void = Deleted
     }
 }

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using Selroro.Server.Domain.Enum.State;
 using Selroro.Server.Infrastructure;
 
 namespace Selroro.Server.Service.Implementation.i18n
 {
     /// <summary>
     /// Texts the slips print, in the kitchen slip's language (else the shop's language; "en" or "cn").
+    /// A state is looked up by its name as ToString gives it (Void and Paid are other states' values).
     /// </summary>
     public static class TranslationService
     {
@@ -14,15 +16,15 @@ namespace Selroro.Server.Service.Implementation.i18n
             {
                 ["dine_in"] = "DINE IN",
                 ["take_away"] = "TAKE AWAY",
-                ["Void"] = "VOID",
-                ["Paid"] = "PAID"
+                [ObjectState.Void.ToString()] = "VOID",
+                [ObjectState.Paid.ToString()] = "PAID"
             },
             ["cn"] = new Dictionary<string, string>
             {
                 ["dine_in"] = "堂食",
                 ["take_away"] = "外带",
-                ["Void"] = "取消",
-                ["Paid"] = "已付"
+                [ObjectState.Void.ToString()] = "取消",
+                [ObjectState.Paid.ToString()] = "已付"
             }
         };
 
